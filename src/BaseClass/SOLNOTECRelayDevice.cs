@@ -1,0 +1,43 @@
+using Crestron.DeviceDrivers.API;
+using Crestron.DeviceDrivers.DM;
+using Crestron.SimplSharp;
+using Crestron.SimplSharp.CrestronIO;
+using Crestron.SimplSharpPro;
+using Crestron.SimplSharpPro.DeviceSupport;
+using Crestron.SimplSharpPro.EthernetCommunication;
+using Crestron.SimplSharpPro.UI;
+using Newtonsoft.Json;
+
+namespace SOLNOTEC.BaseClass
+{
+    /// <summary>
+    /// Maps on/off onto relay contacts: on closes the relay and off opens it.
+    /// </summary>
+    public class SOLNOTECRelayDevice : SOLNOTECBaseDeviceOpenCloseStop
+    {
+        private bool _isReadOnly;
+
+        public virtual bool isReadOnly
+        {
+            get { return _isReadOnly; }
+            set { _isReadOnly = value; }
+        }
+
+        public virtual void setOpen() { }
+        public virtual void setClose() { }
+        /// <summary>
+        /// Routes through setClose, so a subclass only needs to override setOpen and setClose to
+        /// get on/off as well.
+        /// </summary>
+        public virtual void setOn()
+        {
+            onConsole?.Invoke(Name + ": SET ON");
+            setClose();
+        }
+        public virtual void setOff()
+        {
+            onConsole?.Invoke(Name + ": SET OFF");
+            setOpen();
+        }
+    }
+}

@@ -1,0 +1,5 @@
+using Crestron.DeviceDrivers.SDK.EntityModel;
+
+namespace SOLNOTEC.SDK
+{
+}
