@@ -1,11 +1,4 @@
-using Crestron.DeviceDrivers.API;
-using Crestron.DeviceDrivers.DM;
 using Crestron.SimplSharp;
-using Crestron.SimplSharp.CrestronIO;
-using Crestron.SimplSharpPro;
-using Crestron.SimplSharpPro.DeviceSupport;
-using Crestron.SimplSharpPro.EthernetCommunication;
-using Crestron.SimplSharpPro.UI;
 using Newtonsoft.Json;
 
 namespace SOLNOTEC.BaseClass

@@ -329,6 +329,11 @@ namespace SOLNOTEC.SDK.Ntfy
             tokenRejected = true;
         }
 
+        void invalidToken()
+        {
+            onError(str.ge(-111091740), ntfy.LastError?.text);
+        }
+
         #endregion
     }
 }

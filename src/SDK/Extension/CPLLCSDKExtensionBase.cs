@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using System.Linq;
+using Crestron.DeviceDrivers.SDK.EntityModel;
+
+namespace SOLNOTEC.SDK.Extension
+{
+	/// <summary>
+	/// The owner's shared page properties, its error state and its registered types.
+	/// </summary>
+	public class CPLLCSDKExtensionBase
+	{
+		public static readonly string[] propertiesUI = new string[] { "UIContent", "UIPageHeader", "UIPageHeaderIcon", "UIStyleMainSuggestionWidth2", "UIStyleMainSuggestionHeight2", "UIScreenAVunit", "CoverType" };
+		public static readonly string[] propertiesMain = new string[] { "Error Message", "Fan_feedback", "Fan_On/Off", "ButtonFanPower.numericIndirectText(1)" };
+
+		public bool _hasError;
+
+		/// <summary>
+		/// The saved attributes of the UI parts, by key.
+		/// </summary>
+		public readonly Dictionary<string, string> Saved = new Dictionary<string, string>();
+
+		private readonly ICPLLCOwner owner;
+
+		public CPLLCSDKExtensionBase(ICPLLCOwner owner)
+		{
+			this.owner = owner;
+		}
+
+		public PropertyChangeTracker PropertyChangeTracker => owner.Entity.PropertyChangeTracker;
+
+		public void establishPropertiesUI()
+		{
+			establishStrings(propertiesUI);
+		}
+
+		public void establishPropertiesMain()
+		{
+			establishStrings(propertiesMain);
+		}
+
+		private void establishStrings(string[] names)
+		{
+			foreach(string name in names.Where(n => !owner.Properties.ContainsKey(n)))
+				owner.Properties[name] = new SOLNOTECProperty<string>(owner, name) { Value = string.Empty };
+		}
+
+		public EntityTypeInstance getTypeInstance(string id)
+		{
+			return owner.TypeDefinitions.TryGetValue(id, out ICPLLCTypeDefinition d) && d is SOLNOTECTypeDefinition t ? new CPLLCSDKEntityTypeInstance(t.Definition) : null;
+		}
+	}
+}
