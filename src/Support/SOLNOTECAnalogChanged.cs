@@ -1,0 +1,4 @@
+namespace SOLNOTEC.Support
+{
+    public delegate void SOLNOTECAnalogChanged(ushort value);
+}

@@ -1,0 +1,10 @@
+namespace SOLNOTEC.Support
+{
+    public enum SOLNOTECFileChange
+    {
+        Created,
+        Deleted,
+        Changed,
+        Renamed
+    }
+}
