@@ -50,7 +50,7 @@ namespace SOLNOTEC.License {
 
 				SOLNOTECLicenseFiles.ensureDirs();
 
-				debugFileF = new SOLNOTECFileFlag(SOLNOTECLicensePaths.cRoot, this.sender + SOLNOTECLicensePaths.cDebug);
+				debugFileF = new SOLNOTECFileFlag(SOLNOTECLicensePaths.cDebug, this.sender);
 				debugFileF.onConsole = flag_onConsole;
 				debugFileF.onException = flag_onException;
 				debugFileF.onChanged = flag_onChanged;
@@ -64,7 +64,7 @@ namespace SOLNOTEC.License {
 				forceFileW.Start();
 
 				isGraceOver = graceSeconds <= 0;
-				graceTimer = new SOLNOTECTimer(graceTimer_onElapsed, graceSeconds, false, false);
+				graceTimer = new SOLNOTECTimer(graceTimer_onElapsed, graceSeconds * 1000.0, false, true);
 
 				update();
 			} catch(Exception e) {

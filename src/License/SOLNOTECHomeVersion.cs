@@ -99,7 +99,7 @@ namespace SOLNOTEC.License
             string[] prefixes = new string[] { "Product: ", "Version: " };
             foreach (string prefix in prefixes)
             {
-                found = Regex.Match(text ?? string.Empty, Regex.Escape(prefix) + @"(?:V|v|_|-)?(\d+)[._](\d+)[._](\d+)");
+                found = Regex.Match(text ?? string.Empty, Regex.Escape(prefix) + @"(?:V|v|_|-)?((\d+)[._](\d+)[._]\d+)");
                 if (found.Success)
                 {
                     break;
