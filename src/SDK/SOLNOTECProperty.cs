@@ -65,19 +65,19 @@ namespace SOLNOTEC.SDK
         /// <param name="avail">Optional list of values for a property.</param>
         /// <param name="units">An optional 'units' value.</param>
         /// <param name="typeref">An optional type reference (e.g. "Room linked")</param>
-        /// <param name="prog">Indicates whether the property can be programmatically modified via a command-line command. <b>true</b> indicates that the property can be modified via a command-line command.</param>
-        /// <param name="ui">Indicates whether the property is exposed to control system-esque interfaces. <b>true</b> indicates that the property is exposed to control system-esque interfaces.</param>
+        /// <param name="hasLogicFeedback">Indicates whether the property can be programmatically modified via a command-line command. <b>true</b> indicates that the property can be modified via a command-line command.</param>
+        /// <param name="hasUi">Indicates whether the property is exposed to control system-esque interfaces. <b>true</b> indicates that the property is exposed to control system-esque interfaces.</param>
         /// <param name="refresh">Indicates whether the system should attempt to refresh the value of the property on a regular basis. <b>true</b> indicates that the property value will be refreshed by a background system thread on a regular basis.</param>
         /// <param name="itemTypeRef">An optional type reference to the item value for the property (for example, "Room linked")</param>
-        /// <param name="relativeRange">The relative range.</param>
+        /// <param name="tolerance">The relative range property.</param>
         /// <param name="unitsProperty">The units property.</param>
         /// <param name="fixedRange">A range used when no range property value is available.</param>
         public SOLNOTECProperty(ICPLLCOwner owner, string name, string range = null, string avail = null, string units = null,
-            string typeref = null, bool prog = false, bool ui = true, bool refresh = false, string itemTypeRef = null, string relativeRange = null, string unitsProperty = null, DriverEntityValueRange fixedRange = null)
+            string typeref = null, bool hasLogicFeedback = false, bool hasUi = true, bool refresh = false, string itemTypeRef = null, string tolerance = null, string unitsProperty = null, DriverEntityValueRange fixedRange = null)
         {
             // All options are passed straight to the full private Link, including the relative
             // range, units property and fixed range.
-            Link(owner, name, range, avail, units, typeref, prog, ui, refresh, itemTypeRef, relativeRange, unitsProperty, fixedRange);
+            Link(owner, name, range, avail, units, typeref, hasLogicFeedback, hasUi, refresh, itemTypeRef, tolerance, unitsProperty, fixedRange);
         }
 
         /// <summary>
