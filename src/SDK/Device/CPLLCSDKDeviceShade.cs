@@ -1,6 +1,5 @@
 using Crestron.DeviceDrivers.EntityModel.Data;
 using Crestron.DeviceDrivers.SDK.EntityModel;
-using Crestron.DeviceDrivers.SDK.EntityModel.Extensibility.Driver;
 using SOLNOTEC.BaseClass;
 using SOLNOTEC.SDK.Definitions;
 using SOLNOTEC.Support;

@@ -1,0 +1,14 @@
+using Crestron.DeviceDrivers.SDK.EntityModel.Attributes;
+
+namespace SOLNOTEC.SDK.Definitions
+{
+    /// <summary>
+    /// Celsius is 0 and Fahrenheit is 1; the sensor casts its isCelsius flag to these numbers.
+    /// </summary>
+    [EntityDataType(Id = "temperatureSensor:Units")]
+    public enum TemperatureScaleUnits
+    {
+        Celsius,
+        Fahrenheit
+    }
+}
