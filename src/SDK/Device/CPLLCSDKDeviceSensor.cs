@@ -408,21 +408,25 @@ namespace SOLNOTEC.SDK.Device
                 {
                     // Console
                     onConsole?.Invoke($"{ District.A.nh28 }{nameof(SDK)}-{nameof(sdk.LinkPowerMeterAttributes)}For { District.A.nh30 }{device().Name}{District.A.nh338}");
+                    if (!licenseCheck()) return;
+                    sensor.setResetEnergy();
+                    item.onResetEnergy?.Invoke();
+                    Update();
                 };
             }
         }
 
         /// <summary>
         /// Each bound is truncated toward zero through long before it becomes a double. For
-        /// example, min 0.7, max 99.9 and step 0 give a range of 0 to 99 with step 1. A step of
-        /// zero or below becomes 1 so the range never has a zero step.
+        /// example, min 0.7, max 99.9 and step 0 give a range of 0 to 99 with step 1. A step that
+        /// truncates to zero or below becomes 1 so the range never has a zero step.
         /// </summary>
         private static DriverEntityValueRange Range(SOLNOTECRange range)
         {
             return new DriverEntityValueRange(
                 (double)(long)range.min,
                 (double)(long)range.max,
-                (double)(long)((range.step > 0) ? range.step : 1)
+                (double)Math.Max(1, (long)range.step)
             );
         }
 

@@ -738,7 +738,7 @@ namespace SOLNOTEC.SDK.Device
                         device.setStop();
                         return;
                     }
-                    if (wasTracking) device.setStop();
+                    if (wasTracking || device.isMoving) device.setStop();
                 }
 
                 // Nothing was moving, so the position is not touched.
