@@ -65,10 +65,12 @@ namespace SOLNOTEC.SDK
                     map = new Dictionary<string, string>();
                     foreach (var field in type.GetFields(BindingFlags.Public | BindingFlags.Static))
                     {
+                        var edm = System.Attribute.GetCustomAttribute(field, typeof(EntityValueAttribute)) as EntityValueAttribute;
                         var api = System.Attribute.GetCustomAttribute(field, typeof(SOLNOTECApiAttribute)) as SOLNOTECApiAttribute;
-                        if (!string.IsNullOrEmpty(api?.Id))
+                        string id = !string.IsNullOrEmpty(edm?.Id) ? edm.Id : api?.Id;
+                        if (!string.IsNullOrEmpty(id))
                         {
-                            map[field.Name] = api.Id;
+                            map[field.Name] = id;
                         }
                     }
 
@@ -658,12 +660,11 @@ namespace SOLNOTEC.SDK
                     return defaultFor(type);
                 }
 
-                // Enum names match without regard to case, because enumValue may have camelCased
-                // them on the way out. A name declared through an explicit wire id in
-                // SOLNOTECApiAttribute does not match here unless it equals the member name, and
-                // then the default is returned.
+                // An explicit wire id matches first; other names match without regard to case,
+                // because enumValue may have camelCased them on the way out.
                 string[] names = Enum.GetNames(t);
-                string match = names.FirstOrDefault(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase));
+                string match = names.FirstOrDefault(n => wireValue(t, n) == name)
+                    ?? names.FirstOrDefault(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase));
                 return match != null ? Enum.Parse(t, match) : defaultFor(type);
             }
 
