@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.IO;
 using System.Threading;
 using Crestron.DeviceDrivers.EntityModel;
 using Crestron.DeviceDrivers.EntityModel.Data;
 using Crestron.DeviceDrivers.SDK;
 using Crestron.DeviceDrivers.SDK.EntityModel;
+using SOLNOTEC.License;
 using SOLNOTEC.SDK;
 using SOLNOTEC.SDK.Ntfy;
 using Xunit;
@@ -158,5 +160,53 @@ public class ExtensionTests : IDisposable
 		{
 			again.Stop();
 		}
+	}
+}
+
+/// <summary>
+/// The extension's base and its licence check: the licence-key field and the debug flag.
+/// </summary>
+[Collection("licence root flags")]
+public class ExtensionLicenceTests : IDisposable
+{
+	readonly Extension ext = new Extension(new DriverControllerCreationArgs(), new DriverImplementationResources());
+
+	public void Dispose() => ext.Dispose();
+
+	static bool within(Func<bool> condition)
+	{
+		for(int i = 0; i < 100 && !condition(); i++)
+			Thread.Sleep(50);
+		return condition();
+	}
+
+	[Fact]
+	public void The_licence_key_field_reaches_the_licence_check()
+	{
+		string entry = Path.Combine(SOLNOTECLicensePaths.cRoot, "ABCD-1234" + SOLNOTECLicensePaths.cSep + "Program");
+		var values = new Dictionary<string, DriverEntityValue?> { [SOLNOTEC.SDK.Host.CPLLCSDKExtension.cLicenseKey] = new DriverEntityValue("abcd-1234"), [str.ge(-111144654)] = new DriverEntityValue("http://[bad") };
+
+		ext.ConfigurationController.ApplyConfigurationItemValues(ext.ConfigurationController.Steps[0], values);
+
+		Assert.True(within(() => File.Exists(entry)));
+		Assert.True(ext.isLicensed);
+		ext.Dispose();
+		Assert.False(File.Exists(entry));
+	}
+
+	[Fact]
+	public void The_debug_flag_turns_testing_and_console_output_on_and_off()
+	{
+		string flag = Path.Combine(SOLNOTECLicensePaths.cDebug, "Program");
+		File.WriteAllText(flag, string.Empty);
+		try
+		{
+			Assert.True(within(() => ext.isTesting && ext.onConsole != null));
+		}
+		finally
+		{
+			File.Delete(flag);
+		}
+		Assert.True(within(() => !ext.isTesting && ext.onConsole == null));
 	}
 }
