@@ -8,7 +8,6 @@ using SOLNOTEC.Support;
 using Crestron.DeviceDrivers.EntityModel.Data;
 using Crestron.DeviceDrivers.SDK.EntityModel;
 using Crestron.DeviceDrivers.SDK;
-using Crestron.DeviceDrivers.SDK.Transport.TwoWayTransport;
 
 namespace SOLNOTEC.SDK.Device
 {
