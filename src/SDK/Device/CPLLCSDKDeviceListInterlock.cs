@@ -1,7 +1,6 @@
 namespace SOLNOTEC.SDK.Device
 {
     using SOLNOTEC.BaseClass;
-    using SOLNOTEC.SDK.Common;
     using SOLNOTEC.SDK.Extension;
 
     public class CPLLCSDKDeviceListInterlock : CPLLCSDKDeviceButtonList

@@ -44,6 +44,8 @@ namespace SOLNOTEC.SDK.Extension
 
 		public bool isConfigured(int index) => !string.IsNullOrEmpty(labels[index]);
 
+		protected string labelOf(int index) => labels[index];
+
 		public string actionName(int index) => $"{get_fullName()}{index + 1}";
 
 		public string eventName(int index) => $"{get_fullName()}{index + 1}Pressed";
@@ -84,7 +86,7 @@ namespace SOLNOTEC.SDK.Extension
 			}
 		}
 
-		public void raisePressed(int index)
+		public virtual void raisePressed(int index)
 		{
 			raiseEvent(eventName(index));
 		}
