@@ -222,19 +222,19 @@ namespace SOLNOTEC.SDK.Device
                 }
 
                 // A device added late has to catch up on every setup stage that already ran. These
-                // checks replay linking, properties, actions and attribute retrieval in the same
+                // checks replay properties, linking, attribute retrieval and actions in the same
                 // order the owner runs them for devices added early.
-                if (_connected)
-                    connectOverviewItem(item);
-
                 if (_establishedProperties)
                     establishOverviewItemProperties(index, item);
 
-                if (_establishedActions)
-                    item.extension.establishActions();
+                if (_connected)
+                    connectOverviewItem(item);
 
                 if (_establishedAttributes)
                     item.extension.retrieveAttributes();
+
+                if (_establishedActions)
+                    item.extension.establishActions();
 
                 // After initialization the page content is rebuilt, because getContent only emits
                 // buttons and pages for the items present when it runs.
