@@ -11,6 +11,7 @@ namespace SOLNOTEC.BaseClass
         public string id { get; set; } = string.Empty;
         public string name { get; set; } = string.Empty;
         public SOLNOTECWeatherSensorKind kind { get; set; }
+        public SOLNOTECDeviceUsage usage { get; set; }
         public bool isPresent { get; set; }
         public double temperature { get; set; }
         /// <summary>

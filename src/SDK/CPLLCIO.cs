@@ -17,7 +17,7 @@ namespace SOLNOTEC.SDK
         public const string cPolling = "Polling";
         public const string cTransitionOpen = "TransitionOpen";
         public const string cTransitionClose = "TransitionClose";
-        public const string cTempScale = "TempScale";
+        public static readonly string cTempScale = af.ge(-111098042);
         public static readonly string[] tempScales = new string[] { "Celsius", "Fahrenheit" };
 
         private readonly object sync = new object();

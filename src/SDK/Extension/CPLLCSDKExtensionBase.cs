@@ -9,8 +9,8 @@ namespace SOLNOTEC.SDK.Extension
 	/// </summary>
 	public class CPLLCSDKExtensionBase
 	{
-		public static readonly string[] propertiesUI = new string[] { "UIContent", "UIPageHeader", "UIPageHeaderIcon", "UIStyleMainSuggestionWidth2", "UIStyleMainSuggestionHeight2", "UIScreenAVunit", "CoverType" };
-		public static readonly string[] propertiesMain = new string[] { "Error Message", "Fan_feedback", "Fan_On/Off", "ButtonFanPower.numericIndirectText(1)" };
+		public static readonly string[] propertiesUI = new string[] { "UIContent", "UIPageHeader", "UIPageHeaderIcon", "UIStyleMainSuggestionWidth2", "UIStyleMainSuggestionHeight2", "UIScreenAVunit", "CoverType", af.ge(-111094411), af.ge(-111094634), af.ge(-111094737), af.ge(-111094690) };
+		public static readonly string[] propertiesMain = new string[] { "Error Message", "Fan_feedback", "Fan_On/Off", "ButtonFanPower.numericIndirectText(1)", af.ge(-111094656), af.ge(-111094607) };
 
 		public bool _hasError;
 
