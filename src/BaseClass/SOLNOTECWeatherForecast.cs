@@ -15,7 +15,10 @@ namespace SOLNOTEC.BaseClass
         public string icon { get; set; } = string.Empty;
         public double high { get; set; }
         public double low { get; set; }
-        public long precipChance { get; set; }
+        /// <summary>
+        /// -1 marks a chance that was not reported, so a real 0% stays distinguishable.
+        /// </summary>
+        public long precipChance { get; set; } = -1;
         public override string ToString()
         {
             // Example: "2024-05-01 'Sunny' H=75F L=58 pop=20".

@@ -224,8 +224,8 @@ namespace SOLNOTEC.SDK.Device
                     deviceOwner().nd.addString(af.ge(-111118724), af.ge(-111118738), af.ge(-111120000), string.Empty, false, false);
                 }
 
-                // Thresholds that the device does not support are still added as attributes.
-                foreach (var threshold in getThresholds().Where(t => t.isSupported() == false))
+                // Only thresholds that the device supports are added as attributes.
+                foreach (var threshold in getThresholds().Where(t => t.isSupported() == true))
                     deviceOwner().nd.addString(threshold.key, threshold.name, threshold.description, string.Empty, false, false);
 
                 if (weatherDevice().hasPressure && weatherDevice().isStationPressure)
@@ -791,10 +791,8 @@ namespace SOLNOTEC.SDK.Device
             foreach (var t in getThresholds().Where(x => x.isSupported() == true))
             {
                 var value = t.getValue();
-                // A threshold whose limit is blank or unparsable has a null limit, and .Value then
-                // throws; the exception is caught in update() and stops the remaining event
-                // updates for this pass.
-                t.changeEvent?.Update(t.below ? value < t.limit.Value : value > t.limit.Value);
+                // A threshold whose limit is blank or unparsable has a null limit and is skipped.
+                if (t.limit.HasValue) t.changeEvent?.Update(t.below ? value < t.limit.Value : value > t.limit.Value);
             }
             // A wind limit of zero disables the wind event entirely, and windAbove keeps its last
             // value.
@@ -858,7 +856,7 @@ namespace SOLNOTEC.SDK.Device
 
             // Per-event-name events follow every current alert, not only those passing the minimum
             // severity.
-            var eventNames = new HashSet<string>(weatherDevice().alerts.Select(t => t.eventName), StringComparer.OrdinalIgnoreCase);
+            var eventNames = new HashSet<string>(weatherDevice().alerts.Select(t => normalizeAlertEvent(t.eventName)), StringComparer.OrdinalIgnoreCase);
             foreach (var t in alertEventEvents) t.Value.Update(eventNames.Contains(t.Key));
         }
 
