@@ -397,8 +397,9 @@ namespace SOLNOTEC.BaseClass
             // The modulo wraps H=1.0 back to hue 0, so red is reached from both ends.
             double hue = light.H * 360.0 % 360.0;
             double chroma = (light.I) * (light.S);
-            // This is the second-largest component. It peaks at the edges of each 60-degree sector
-            // and is zero at their centres.
+            // This is the second-largest component. It is zero at red, green and blue (0, 120 and
+            // 240 degrees), equals chroma at yellow, cyan and magenta (60, 180 and 300 degrees) and
+            // is half of chroma at the centre of each 60-degree sector.
             double secondary = chroma * (1.0 - Math.Abs(hue / 60.0 % 2.0 - 1.0));
             double red;
             double green;

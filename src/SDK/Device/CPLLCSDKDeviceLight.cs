@@ -1,7 +1,6 @@
 using Crestron.DeviceDrivers.EntityModel;
 using Crestron.DeviceDrivers.EntityModel.Data;
 using Crestron.DeviceDrivers.SDK.EntityModel;
-using Crestron.DeviceDrivers.SDK.EntityModel.Messaging;
 using SOLNOTEC.BaseClass;
 using SOLNOTEC.SDK.Definitions;
 using SOLNOTEC.Support;
@@ -178,12 +177,12 @@ namespace SOLNOTEC.SDK.Device
 		}
 		private readonly Dictionary<string, SOLNOTECTimer> transitionTimers = new Dictionary<string, SOLNOTECTimer>();
 		/// <summary>
-		/// Stops polling and disposes every pending transition timer. The ramp timer is not part of
-		/// transitionTimers and is not touched here.
+		/// Stops polling and disposes the ramp timer and every pending transition timer.
 		/// </summary>
 		public void Dispose()
 		{
 			this.getOwner().stopPolling();
+			this.getRampTimer()?.Dispose();
 			lock (this.transitionTimers)
 			{
 				foreach (SOLNOTECTimer timer in this.transitionTimers.Values)
@@ -227,16 +226,17 @@ namespace SOLNOTEC.SDK.Device
 			lock (this.transitionTimers)
 			{
 				// The one-shot timer clears the published transition and removes and disposes its
-				// own entry under the lock, so a newer timer stored under the same key in between
-				// is the one removed.
-				this.transitionTimers[key] = new SOLNOTECTimer(delegate
+				// own entry under the lock only while it is still the timer stored under the key,
+				// so a newer transition started in between is left alone.
+				SOLNOTECTimer timer = null;
+				this.transitionTimers[key] = timer = new SOLNOTECTimer(delegate
 				{
-					((SOLNOTECProperty<LevelTransition>)this.getOwner().Properties[key]).Value = null;
 					lock (this.transitionTimers)
 					{
 						SOLNOTECTimer finishedTimer;
-						if (this.transitionTimers.TryGetValue(key, out finishedTimer))
+						if (this.transitionTimers.TryGetValue(key, out finishedTimer) && finishedTimer == timer)
 						{
+							((SOLNOTECProperty<LevelTransition>)this.getOwner().Properties[key]).Value = null;
 							finishedTimer.Dispose();
 							this.transitionTimers.Remove(key);
 						}
@@ -743,9 +743,10 @@ namespace SOLNOTEC.SDK.Device
 							on = true;
 							this.setIntensity(0.01, null);
 						}
-						// Each 250 ms tick moves intensity by 0.001, so a full 0-to-1 ramp takes
-						// about 1000 ticks, roughly 250 seconds.
-						this.getDevice().I = this.getDevice().I + (up ? 0.001f : -0.001f);
+						// Each 250 ms tick moves intensity by one step of 0.01, clamped to 0.0 to 1.0,
+						// so a full 0-to-1 ramp takes 100 ticks, about 25 seconds, and each tick
+						// sends the level to the device.
+						this.getDevice().I = up ? Math.Min(1.0, this.getDevice().I + 0.01) : Math.Max(0.0, this.getDevice().I - 0.01);
 						if (on)
 						{
 							this.getDevice().setOn();
@@ -754,6 +755,7 @@ namespace SOLNOTEC.SDK.Device
 						{
 							this.getDevice().setOff();
 						}
+						this.getDevice().setI();
 						this.updateIntensity();
 						this.onIntensityChanged?.Invoke(this.getDevice().I);
 					};

@@ -1,0 +1,6 @@
+namespace SOLNOTEC.BaseClass
+{
+    public enum SOLNOTECSwitchCat
+    {
+    }
+}
