@@ -522,7 +522,7 @@ namespace SOLNOTEC.SDK.Device
 		{
 			try
 			{
-				onConsole?.Invoke($"{CPLLCSDKExtensionUIX.consoleMark} Link Fan {_FanDevice.Name}: UI enabled {_OwnedSettings.isTesting}");
+				onConsole?.Invoke($"{CPLLCSDKUIX.consoleMark} Link Fan {_FanDevice.Name}: UI enabled {_OwnedSettings.isTesting}");
 
 				#region Enable/Disable
 
@@ -783,7 +783,7 @@ namespace SOLNOTEC.SDK.Device
 		{
 			try
 			{
-				onConsole?.Invoke($"{CPLLCSDKExtensionUIX.consoleMark} CPLLCSDKDeviceFan.establishAttributes({_FanDevice.Name}) enabled {_Owned.isTesting} Model {_FanDevice.Model} ID {_FanDevice.ID} parent {_Owned}");
+				onConsole?.Invoke($"{CPLLCSDKUIX.consoleMark} CPLLCSDKDeviceFan.establishAttributes({_FanDevice.Name}) enabled {_Owned.isTesting} Model {_FanDevice.Model} ID {_FanDevice.ID} parent {_Owned}");
 				
 				_Owned.beginExtension(true, false);
 
@@ -1082,7 +1082,7 @@ namespace SOLNOTEC.SDK.Device
 		#region Create UI
 		private string createScreenUI()
 		{
-			onConsole?.Invoke($"{CPLLCSDKExtensionUIX.consoleMark} CPLLCSDKDeviceFan.createScreenUI({_FanDevice.Name}) state {_OwnedSettings.hasHome}, {_OwnedSettings.hasRoom}, {_OwnedSettings.hasClick}, {_OwnedSettings.hasTileOnly}, {_OwnedSettings.hasPin}");
+			onConsole?.Invoke($"{CPLLCSDKUIX.consoleMark} CPLLCSDKDeviceFan.createScreenUI({_FanDevice.Name}) state {_OwnedSettings.hasHome}, {_OwnedSettings.hasRoom}, {_OwnedSettings.hasClick}, {_OwnedSettings.hasTileOnly}, {_OwnedSettings.hasPin}");
 			return CPLLCSDKUIX.uiHeader(_OwnedSettings.hasHome, _OwnedSettings.hasRoom, _OwnedSettings.hasClick, _OwnedSettings.hasTileOnly, _OwnedSettings.hasPin) +
 				CPLLCSDKUIX.uiPageBegin("FanSpeed0", AppendPopup : true) +
 				_PinCodeUI?.createUI(15) +
@@ -1192,7 +1192,7 @@ namespace SOLNOTEC.SDK.Device
 		{
 			try
 			{
-				onConsole?.Invoke($"{CPLLCSDKExtensionUIX.consoleMark} CPLLCSDKDeviceFan.updateUI({_FanDevice.Name}) error {_Owned.Base._hasError} initial {_Owned.initializing} licensed {_Owned.isLicensed} enabled {_Owned.isEnabled} value {_FanDevice.isOn}");
+				onConsole?.Invoke($"{CPLLCSDKUIX.consoleMark} CPLLCSDKDeviceFan.updateUI({_FanDevice.Name}) error {_Owned.Base._hasError} initial {_Owned.initializing} licensed {_Owned.isLicensed} enabled {_Owned.isEnabled} value {_FanDevice.isOn}");
 
 				// The screen is not refreshed while the owner reports an error, is still
 				// initializing, or is unlicensed. Refreshes made during that time are dropped, not
@@ -1239,7 +1239,7 @@ namespace SOLNOTEC.SDK.Device
 		#region UI Events
 		private void setEnableDisable(bool state)
 		{
-			onConsole?.Invoke($"{CPLLCSDKExtensionUIX.consoleMark} CPLLCSDKDeviceFan.setEnableDisable({_FanDevice.Name}) {state}");
+			onConsole?.Invoke($"{CPLLCSDKUIX.consoleMark} CPLLCSDKDeviceFan.setEnableDisable({_FanDevice.Name}) {state}");
 			enableDisableUI(state);
 		}
 
@@ -1279,7 +1279,7 @@ namespace SOLNOTEC.SDK.Device
 
 		private void deviceFanPowerUI(string on, string off)
 		{
-			onConsole?.Invoke($"{CPLLCSDKExtensionUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanPowerUI({_FanDevice.Name}) isDevice {_OwnedSettings.isDevice}");
+			onConsole?.Invoke($"{CPLLCSDKUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanPowerUI({_FanDevice.Name}) isDevice {_OwnedSettings.isDevice}");
 
 			using (_Owned.Base.PropertyChangeTracker.StartBatchedUpdate(false))
 			{
@@ -1291,7 +1291,7 @@ namespace SOLNOTEC.SDK.Device
 
 		private void deviceFanPower(bool state)
 		{
-			onConsole?.Invoke($"{CPLLCSDKExtensionUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanPower({_FanDevice.Name}) {state} isDevice {_OwnedSettings.isDevice}");
+			onConsole?.Invoke($"{CPLLCSDKUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanPower({_FanDevice.Name}) {state} isDevice {_OwnedSettings.isDevice}");
 
 			// Without a directly attached device the power change stays on the screen only, and
 			// nothing is sent to the fan.
@@ -1311,7 +1311,7 @@ namespace SOLNOTEC.SDK.Device
 
 		private void deviceFanSpeed(long step)
 		{
-			onConsole?.Invoke($"{CPLLCSDKExtensionUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanSpeed({_FanDevice.Name}) {step} isDevice {_OwnedSettings.isDevice}");
+			onConsole?.Invoke($"{CPLLCSDKUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanSpeed({_FanDevice.Name}) {step} isDevice {_OwnedSettings.isDevice}");
 
 			// A step below 1 is passed to the device unchanged, so 0 or a negative value reaches
 			// the fan as is. Other steps are capped at the offered speed count and shifted to a
@@ -1328,7 +1328,7 @@ namespace SOLNOTEC.SDK.Device
 
 		private void deviceFanDirection(bool state)
 		{
-			onConsole?.Invoke($"{CPLLCSDKExtensionUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanDirection({_FanDevice.Name}) {state} isDevice {_OwnedSettings.isDevice}");
+			onConsole?.Invoke($"{CPLLCSDKUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanDirection({_FanDevice.Name}) {state} isDevice {_OwnedSettings.isDevice}");
 
 			if (!_OwnedSettings.isDevice)
 			{
@@ -1340,7 +1340,7 @@ namespace SOLNOTEC.SDK.Device
 
 		private void deviceFanEco(bool state)
 		{
-			onConsole?.Invoke($"{CPLLCSDKExtensionUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanEco({_FanDevice.Name}) isDevice {_OwnedSettings.isDevice} {state}");
+			onConsole?.Invoke($"{CPLLCSDKUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanEco({_FanDevice.Name}) isDevice {_OwnedSettings.isDevice} {state}");
 
 			if (!_OwnedSettings.isDevice)
 			{
@@ -1352,7 +1352,7 @@ namespace SOLNOTEC.SDK.Device
 
 		private void deviceFanBreezeSpeed(long breezeSpeed)
 		{
-			onConsole?.Invoke($"{CPLLCSDKExtensionUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanBreezeSpeed({_FanDevice.Name}) {breezeSpeed} isDevice {_OwnedSettings.isDevice}");
+			onConsole?.Invoke($"{CPLLCSDKUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanBreezeSpeed({_FanDevice.Name}) {breezeSpeed} isDevice {_OwnedSettings.isDevice}");
 
 			if (!_OwnedSettings.isDevice)
 			{
@@ -1364,7 +1364,7 @@ namespace SOLNOTEC.SDK.Device
 
 		private void deviceFanLight(long level)
 		{
-			onConsole?.Invoke($"{CPLLCSDKExtensionUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanLight({_FanDevice.Name}) {level}");
+			onConsole?.Invoke($"{CPLLCSDKUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanLight({_FanDevice.Name}) {level}");
 
 			if (!_OwnedSettings.isDevice)
 			{
@@ -1389,7 +1389,7 @@ namespace SOLNOTEC.SDK.Device
 
 		private void deviceFanLightWithoutLevel(bool state)
 		{
-			onConsole?.Invoke($"{CPLLCSDKExtensionUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanLightWithoutLevel({_FanDevice.Name}) {state}");
+			onConsole?.Invoke($"{CPLLCSDKUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanLightWithoutLevel({_FanDevice.Name}) {state}");
 
 			if (!_OwnedSettings.isDevice)
 			{
@@ -1407,7 +1407,7 @@ namespace SOLNOTEC.SDK.Device
 
 		private void deviceFanUpLight(long level)
 		{
-			onConsole?.Invoke($"{CPLLCSDKExtensionUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanUpLight({_FanDevice.Name}) {level}");
+			onConsole?.Invoke($"{CPLLCSDKUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanUpLight({_FanDevice.Name}) {level}");
 
 			if (!_OwnedSettings.isDevice)
 			{
@@ -1428,7 +1428,7 @@ namespace SOLNOTEC.SDK.Device
 
 		private void deviceFanUpLightWithoutLevel(bool state)
 		{
-			onConsole?.Invoke($"{CPLLCSDKExtensionUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanUpLightWithoutLevel({_FanDevice.Name}) {state}");
+			onConsole?.Invoke($"{CPLLCSDKUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanUpLightWithoutLevel({_FanDevice.Name}) {state}");
 
 			if (!_OwnedSettings.isDevice)
 			{
@@ -1446,7 +1446,7 @@ namespace SOLNOTEC.SDK.Device
 
 		private void deviceFanDownLight(long level)
 		{
-			onConsole?.Invoke($"{CPLLCSDKExtensionUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanDownLight({_FanDevice.Name}) {level}");
+			onConsole?.Invoke($"{CPLLCSDKUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanDownLight({_FanDevice.Name}) {level}");
 
 			if (!_OwnedSettings.isDevice)
 			{
@@ -1467,7 +1467,7 @@ namespace SOLNOTEC.SDK.Device
 
 		private void deviceFanDownLightWithoutLevel(bool state)
 		{
-			onConsole?.Invoke($"{CPLLCSDKExtensionUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanDownLightWithoutLevel({_FanDevice.Name}) {state}");
+			onConsole?.Invoke($"{CPLLCSDKUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanDownLightWithoutLevel({_FanDevice.Name}) {state}");
 
 			if (!_OwnedSettings.isDevice)
 			{
@@ -1485,7 +1485,7 @@ namespace SOLNOTEC.SDK.Device
 
 		private void deviceFanSleepTimer(string time)
 		{
-			onConsole?.Invoke($"{CPLLCSDKExtensionUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanSleepTimer({_FanDevice.Name}) isDevice {_OwnedSettings.isDevice} {time}");
+			onConsole?.Invoke($"{CPLLCSDKUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanSleepTimer({_FanDevice.Name}) isDevice {_OwnedSettings.isDevice} {time}");
 
 			if (!_OwnedSettings.isDevice)
 			{
@@ -1501,7 +1501,7 @@ namespace SOLNOTEC.SDK.Device
 
 		private void valueFanPreset(string mode)
 		{
-			onConsole?.Invoke($"{CPLLCSDKExtensionUIX.consoleMark} CPLLCSDKDeviceFan.valueFanPreset({_FanDevice.Name}) isDevice {_OwnedSettings.isDevice} {mode}");
+			onConsole?.Invoke($"{CPLLCSDKUIX.consoleMark} CPLLCSDKDeviceFan.valueFanPreset({_FanDevice.Name}) isDevice {_OwnedSettings.isDevice} {mode}");
 			
 			// The isDevice flag is passed through rather than checked here, so the model decides
 			// whether a preset is only shown or also sent to the fan.

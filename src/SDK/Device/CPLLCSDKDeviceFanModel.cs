@@ -1,4 +1,3 @@
-using Crestron.SimplSharp;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -44,6 +43,10 @@ namespace SOLNOTEC.SDK.Device
         public const string cModeBreeze = "Breeze";
         public const string cModeOscillate = "Oscillate";
         public const string cModeJoin = " + ";
+
+        // Labels of the on and off sides of a two-state switch.
+        public const string onMode = "On";
+        public const string offMode = "Off";
 
         // The state rings a device offers, in mode-name order.
         private static List<string> presetsOf(SOLNOTECFanDevice b) {

@@ -1,0 +1,54 @@
+using System;
+using System.Globalization;
+
+namespace SOLNOTEC.SDK.Extension
+{
+	/// <summary>
+	/// Slider over minimum..maximum in steps, drawn either continuous or as one segment a step.
+	/// </summary>
+	public class CPLLCSDKExtensionUISlider<T> : CPLLCSDKExtensionUIValue<T>
+	{
+		private readonly string units;
+		private T minimum;
+		private T maximum;
+		private T step;
+
+		public CPLLCSDKExtensionUISlider(ICPLLCOwner owner, string type, int id, string units)
+			: base(owner, type, id, "Slider")
+		{
+			this.units = units ?? string.Empty;
+		}
+
+		public bool useSegmented { get; set; }
+
+		/// <summary>
+		/// The slider is drawn in a control group of its own.
+		/// </summary>
+		public bool useGroup { get; set; }
+
+		public void setRange(T minimum, T maximum, T step)
+		{
+			this.minimum = minimum;
+			this.maximum = maximum;
+			this.step = step;
+		}
+
+		public override string createUI(int indent = 15)
+		{
+			string line =
+				CPLLCSDKUIX.uiBeginOfLine("slider", indent) +
+				CPLLCSDKUIX.uiId(get_fullName()) +
+				CPLLCSDKUIX.uiLabel(prLabel) +
+				CPLLCSDKUIX.uiValue(prValue) +
+				$" min=\"{text(minimum)}\" max=\"{text(maximum)}\" step=\"{text(step)}\" units=\"{units}\" segmented=\"{(useSegmented ? "true" : "false")}\"" +
+				uiCommon() +
+				CPLLCSDKUIX.uiEndofLine(true);
+			return useGroup ? CPLLCSDKUIX.uiControlGroupBegin(indent) + line + CPLLCSDKUIX.uiControlGroupEnd(indent) : line;
+		}
+
+		private static string text(T value)
+		{
+			return Convert.ToString(value, CultureInfo.InvariantCulture);
+		}
+	}
+}
