@@ -926,7 +926,7 @@ namespace SOLNOTEC.SDK.Device
 				{
 					// With five or fewer speeds the slider is drawn as separate segments; with
 					// more it is drawn as a continuous slider.
-					_SpeedUI.useSegmented = this.currentSpeed() <= 5;
+					_SpeedUI.useSegmented = this.maximumSpeed() <= 5;
 				}
 				// The slider runs from 1 to the number of speeds offered in steps of 1. This range
 				// must match the +1 offset in stepSpeed and the -1 in deviceFanSpeed.
@@ -1312,6 +1312,11 @@ namespace SOLNOTEC.SDK.Device
 		private void deviceFanSpeed(long step)
 		{
 			onConsole?.Invoke($"{CPLLCSDKUIX.consoleMark} CPLLCSDKDeviceFan.deviceFanSpeed({_FanDevice.Name}) {step} isDevice {_OwnedSettings.isDevice}");
+
+			if (!_OwnedSettings.isDevice)
+			{
+				return;
+			}
 
 			// A step below 1 is passed to the device unchanged, so 0 or a negative value reaches
 			// the fan as is. Other steps are capped at the offered speed count and shifted to a

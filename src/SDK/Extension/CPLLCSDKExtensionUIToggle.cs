@@ -64,8 +64,10 @@ namespace SOLNOTEC.SDK.Extension
 
 		public override void retrieveAttributes()
 		{
-			if(hasSave)
-				Value = getSaved(ioSave, Convert.ToString(Value)) == bool.TrueString;
+			if(!hasSave)
+				return;
+			Value = getSaved(ioSave, Convert.ToString(Value)) == bool.TrueString;
+			updateUI();
 		}
 
 		public override void establishActions()
