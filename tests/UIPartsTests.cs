@@ -47,6 +47,10 @@ public class UIPartsTests : IDisposable
 		d.select("low");
 		Assert.Single(owner.RaisedEvents);
 		Assert.Equal(new[] { "high", "other", "low" }, got);
+		owner.isLicensed = false;
+		owner.InvokeAction("Pick", new Dictionary<string, DriverEntityValue> { [value] = new DriverEntityValue("high") });
+		Assert.Equal(("low", 3), (d.Value, got.Count));
+		owner.isLicensed = true;
 
 		d.setAvailable(new string[0]);
 		d.updateUI();

@@ -70,10 +70,13 @@ namespace SOLNOTEC.SDK.Extension
 		}
 
 		/// <summary>
-		/// A value chosen on the UI: stored, shown and reported through onValueChanged.
+		/// A value chosen on the UI: stored, shown and reported through onValueChanged; ignored
+		/// while the owner is not licensed.
 		/// </summary>
 		protected void handleValue(T value)
 		{
+			if(!get_owner().isLicensed)
+				return;
 			storeValue(value);
 			updateUI();
 			onValueChanged?.Invoke(value);
