@@ -1,6 +1,5 @@
 namespace SOLNOTEC.SDK
 {
-    using System;
     using System.Collections.Generic;
     using System.Globalization;
     using System.Linq;
@@ -25,8 +24,6 @@ namespace SOLNOTEC.SDK
         private readonly Dictionary<string, DriverEntityValue?> values = new Dictionary<string, DriverEntityValue?>();
         private string step = string.Empty;
 
-        public Action<string> onConsole;
-
         public static DriverEntityAvailableValue CreateAvailableValue(string value, string name)
         {
             return new DriverEntityAvailableValue(value, name);
@@ -37,18 +34,8 @@ namespace SOLNOTEC.SDK
             get { lock (sync) return items.ToList(); }
         }
 
-        public void Clear()
-        {
-            lock (sync)
-            {
-                items.Clear();
-                step = string.Empty;
-            }
-        }
-
         public void addStep(string name)
         {
-            onConsole?.Invoke("addStep " + name);
             step = name ?? string.Empty;
         }
 
@@ -90,7 +77,6 @@ namespace SOLNOTEC.SDK
 
         private ConfigurationItem add(string key, string name, string description, DriverEntityValueType type, DriverEntityValue defaultValue, bool required)
         {
-            onConsole?.Invoke("add " + key);
             var item = new ConfigurationItem { Step = step, Id = key, Label = name, Description = description, ValueType = type, DefaultValue = defaultValue, Required = required };
             lock (sync)
             {

@@ -10,28 +10,20 @@ namespace Crestron.DeviceDrivers.SDK.EntityModel
 {
     public delegate EntityTypeInstance EntityTypeLookup(string id);
 
+    /// <summary>
+    /// The host applies each notification as it comes, so a batch only has to be disposable.
+    /// </summary>
     public class PropertyChangeTracker
     {
-        private int depth;
-
-        public int Depth => depth;
-
         public IDisposable StartBatchedUpdate(bool notify = true)
         {
-            depth++;
-            return new Batch(this);
+            return new Batch();
         }
 
         private sealed class Batch : IDisposable
         {
-            private PropertyChangeTracker owner;
-
-            public Batch(PropertyChangeTracker owner) { this.owner = owner; }
-
             public void Dispose()
             {
-                if (owner != null) owner.depth--;
-                owner = null;
             }
         }
     }
