@@ -57,19 +57,6 @@ namespace SOLNOTEC.SDK.Extension
 			onStateChanged?.Invoke(getLabel(), getFB());
 		}
 
-		public override void establishAttributes()
-		{
-			establishAttributes(Value);
-		}
-
-		public override void retrieveAttributes()
-		{
-			if(!hasSave)
-				return;
-			Value = getSaved(ioSave, Convert.ToString(Value)) == bool.TrueString;
-			updateUI();
-		}
-
 		public override void establishActions()
 		{
 			base.establishActions();

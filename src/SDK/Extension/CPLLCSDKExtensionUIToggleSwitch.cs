@@ -20,19 +20,6 @@ namespace SOLNOTEC.SDK.Extension
 
 		public bool hasSequence { get; set; }
 
-		public override void establishAttributes()
-		{
-			establishAttributes(Value);
-		}
-
-		public override void retrieveAttributes()
-		{
-			if(!hasSave)
-				return;
-			Value = getSaved(ioSave, Convert.ToString(Value)) == bool.TrueString;
-			updateUI();
-		}
-
 		public override void establishActions()
 		{
 			base.establishActions();

@@ -42,6 +42,22 @@ namespace SOLNOTEC.SDK.Extension
 				addSaved(ioSave, Convert.ToString(value));
 		}
 
+		public override void establishAttributes()
+		{
+			establishAttributes(Value);
+		}
+
+		/// <summary>
+		/// A saved value, where one is kept, replaces the current one.
+		/// </summary>
+		public override void retrieveAttributes()
+		{
+			if(!hasSave)
+				return;
+			Value = (T)Convert.ChangeType(getSaved(ioSave, Convert.ToString(Value)), typeof(T));
+			updateUI();
+		}
+
 		public void setAvailable(IEnumerable<string> values)
 		{
 			_available = values?.ToList() ?? new List<string>();
