@@ -104,7 +104,6 @@ public class ExtensionTests : IDisposable
 	[Theory]
 	[InlineData("http://[bad", "alerts", token, -111144654)]
 	[InlineData(null, "bad topic!", token, -111088695)]
-	[InlineData(null, "alerts", "tk_wrong", -111091740)]
 	public void A_bad_field_gets_its_error_and_no_buttons(string serverUrl, string topicName, string accessToken, int field)
 	{
 		var errors = apply(values(serverUrl ?? url, topicName, accessToken, doorButton));
@@ -114,9 +113,12 @@ public class ExtensionTests : IDisposable
 	}
 
 	[Fact]
-	public void Rejected_token_error_carries_the_servers_error()
+	public void A_rejected_token_gets_the_servers_error_on_its_field()
 	{
-		Assert.Equal("40301 forbidden", apply(values(url, "alerts", "tk_wrong", doorButton))[tokenField]);
+		var errors = apply(values(url, "alerts", "tk_wrong", doorButton));
+
+		Assert.Equal("40301 forbidden", Assert.Single(errors, e => e.Key == tokenField).Value);
+		Assert.Empty(ext.DefinedActions);
 	}
 
 	[Fact]
