@@ -9,12 +9,17 @@ namespace SOLNOTEC.SDK.Extension
 	public class CPLLCSDKExtensionUISlider<T> : CPLLCSDKExtensionUIValue<T>
 	{
 		private readonly string units;
-		private T minimum;
-		private T maximum;
+		protected T minimum;
+		protected T maximum;
 		private T step;
 
 		public CPLLCSDKExtensionUISlider(ICPLLCOwner owner, string type, int id, string units)
-			: base(owner, type, id, "Slider")
+			: this(owner, type, id, units, "Slider")
+		{
+		}
+
+		protected CPLLCSDKExtensionUISlider(ICPLLCOwner owner, string type, int id, string units, string prefix)
+			: base(owner, type, id, prefix)
 		{
 			this.units = units ?? string.Empty;
 		}
@@ -40,10 +45,19 @@ namespace SOLNOTEC.SDK.Extension
 				CPLLCSDKUIX.uiId(get_fullName()) +
 				CPLLCSDKUIX.uiLabel(prLabel) +
 				CPLLCSDKUIX.uiValue(prValue) +
-				$" min=\"{text(minimum)}\" max=\"{text(maximum)}\" step=\"{text(step)}\" units=\"{units}\" segmented=\"{(useSegmented ? "true" : "false")}\"" +
+				rangeAttributes() +
+				$" segmented=\"{(useSegmented ? "true" : "false")}\"" +
 				uiCommon() +
 				CPLLCSDKUIX.uiEndofLine(true);
 			return useGroup ? CPLLCSDKUIX.uiControlGroupBegin(indent) + line + CPLLCSDKUIX.uiControlGroupEnd(indent) : line;
+		}
+
+		/// <summary>
+		/// The range and units as markup attributes.
+		/// </summary>
+		protected string rangeAttributes()
+		{
+			return $" min=\"{text(minimum)}\" max=\"{text(maximum)}\" step=\"{text(step)}\" units=\"{units}\"";
 		}
 
 		private static string text(T value)

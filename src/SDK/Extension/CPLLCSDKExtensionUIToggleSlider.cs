@@ -1,23 +1,14 @@
-using System;
-using System.Globalization;
-
 namespace SOLNOTEC.SDK.Extension
 {
 	/// <summary>
 	/// Slider over minimum..maximum with an on/off toggle: on sets the maximum, off the minimum;
 	/// with hasSequence both also get their own sequence action.
 	/// </summary>
-	public class CPLLCSDKExtensionUIToggleSlider<T> : CPLLCSDKExtensionUIValue<T>
+	public class CPLLCSDKExtensionUIToggleSlider<T> : CPLLCSDKExtensionUISlider<T>
 	{
-		private readonly string units;
-		private T minimum;
-		private T maximum;
-		private T step;
-
 		public CPLLCSDKExtensionUIToggleSlider(ICPLLCOwner owner, string type, int id, string units)
-			: base(owner, type, id, "ToggleSlider")
+			: base(owner, type, id, units, "ToggleSlider")
 		{
-			this.units = units ?? string.Empty;
 		}
 
 		public bool hasSequence { get; set; }
@@ -25,13 +16,6 @@ namespace SOLNOTEC.SDK.Extension
 		private string prOn => get_fullName() + "On";
 
 		private string prOff => get_fullName() + "Off";
-
-		public void setRange(T minimum, T maximum, T step)
-		{
-			this.minimum = minimum;
-			this.maximum = maximum;
-			this.step = step;
-		}
 
 		public override void establishActions()
 		{
@@ -49,14 +33,9 @@ namespace SOLNOTEC.SDK.Extension
 				CPLLCSDKUIX.uiId(get_fullName()) +
 				CPLLCSDKUIX.uiLabel(prLabel) +
 				CPLLCSDKUIX.uiValue(prValue) +
-				$" min=\"{text(minimum)}\" max=\"{text(maximum)}\" step=\"{text(step)}\" units=\"{units}\"" +
+				rangeAttributes() +
 				uiCommon() +
 				CPLLCSDKUIX.uiEndofLine(true);
-		}
-
-		private static string text(T value)
-		{
-			return Convert.ToString(value, CultureInfo.InvariantCulture);
 		}
 	}
 }
