@@ -147,7 +147,7 @@ public class ExtensionTests : IDisposable
 		ntfy.Stop();
 		Assert.Null(apply(values(url, "alerts", token, doorButton)));
 		ext.InvokeAction(ext.DefinedActions[0].Name);
-		Thread.Sleep(300);
+		Thread.Sleep(1000);
 
 		var again = new NtfyServer.Server(ntfy.Port, token) { onConsole = null };
 		again.Start();

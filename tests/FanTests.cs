@@ -4,6 +4,7 @@ using System.Linq;
 using Crestron.DeviceDrivers.EntityModel;
 using Crestron.DeviceDrivers.EntityModel.Data;
 using Crestron.DeviceDrivers.SDK;
+using SOLNOTEC.Support;
 using SOLNOTEC.BaseClass;
 using SOLNOTEC.SDK;
 using SOLNOTEC.SDK.Definitions;
@@ -36,7 +37,7 @@ public class FanTests : IDisposable
 
 	readonly List<Owner> owners = new List<Owner>();
 
-	public void Dispose() => owners.ForEach(o => o.Dispose());
+	public void Dispose() => owners.ForEach(o => { o.Dispose(); SOLNOTECFile.Delete(SOLNOTECFile.getSOLNOTECDirectory, o.Base.SavedFile); });
 
 	static Fan fan(double max, double step = 1) => new Fan { Name = "Den", hasSetSpeed = true, hasDirection = true, hasEco = true, hasBreeze = true, isOn = true, speed = new SOLNOTECRange { min = 0, max = max, step = step } };
 

@@ -4,6 +4,7 @@ using System.Text.RegularExpressions;
 using Crestron.DeviceDrivers.EntityModel.Data;
 using SOLNOTEC.SDK;
 using SOLNOTEC.SDK.Extension;
+using SOLNOTEC.Support;
 using Xunit;
 
 /// <summary>
@@ -13,11 +14,15 @@ public class UIPartsTests : IDisposable
 {
 	readonly ValuesTests.Owner owner = new ValuesTests.Owner();
 
-	public void Dispose() => owner.Dispose();
-
-	CPLLCSDKExtensionUIDropDown dropDown(bool useSaveState)
+	public void Dispose()
 	{
-		var d = new CPLLCSDKExtensionUIDropDown(owner, "Mode", 7, new CPLLCSDKDeviceSettings { useSaveState = useSaveState }) { hasSave = true, hasChoiceEvents = true, SequenceName = "Pick" };
+		owner.Dispose();
+		SOLNOTECFile.Delete(SOLNOTECFile.getSOLNOTECDirectory, owner.Base.SavedFile);
+	}
+
+	CPLLCSDKExtensionUIDropDown dropDown(bool useSaveState, ValuesTests.Owner on = null)
+	{
+		var d = new CPLLCSDKExtensionUIDropDown(on ?? owner, "Mode", 7, new CPLLCSDKDeviceSettings { useSaveState = useSaveState }) { hasSave = true, hasChoiceEvents = true, SequenceName = "Pick" };
 		d.establishAttributes();
 		d.setAvailable(new[] { "low", "high" });
 		d.establishProperties();
@@ -98,6 +103,40 @@ public class UIPartsTests : IDisposable
 		Assert.True(owner.isEnabled);
 		Assert.Equal(new[] { false, true }, got);
 		Assert.Equal(new[] { disabled, disabled, enabled }, owner.RaisedEvents);
+	}
+
+	[Fact]
+	public void Saved_values_outlive_a_restart_of_the_driver()
+	{
+		string name = "Restart" + Guid.NewGuid().ToString("N");
+		static CPLLCSDKExtensionUIEnableDisable part(ValuesTests.Owner o)
+		{
+			var e = new CPLLCSDKExtensionUIEnableDisable(o, "Ext", 0);
+			e.establishAttributes();
+			e.establishActions();
+			e.establishEvents();
+			return e;
+		}
+		var first = new ValuesTests.Owner(null, name);
+		part(first);
+		first.InvokeAction(af.ge(-111127569));
+		dropDown(true, first).select("high");
+		first.Dispose();
+
+		var restarted = new ValuesTests.Owner(null, name);
+		try
+		{
+			part(restarted).retrieveAttributes();
+			var d = dropDown(true, restarted);
+			d.retrieveAttributes("low");
+			Assert.Equal((false, "high"), (restarted.isEnabled, d.Value));
+			Assert.Equal(new[] { af.ge(-111127586) }, restarted.RaisedEvents);
+		}
+		finally
+		{
+			restarted.Dispose();
+			SOLNOTECFile.Delete(SOLNOTECFile.getSOLNOTECDirectory, restarted.Base.SavedFile);
+		}
 	}
 
 	[Fact]

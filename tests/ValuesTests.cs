@@ -19,7 +19,7 @@ public class ValuesTests : IDisposable
 {
 	public class Owner : CPLLCSDKExtension
 	{
-		public Owner(CPLLCSDKDeviceSettings s = null) : base(new DriverControllerCreationArgs(), new DriverImplementationResources(), new SOLNOTECBaseDevice(), s, "Test") { }
+		public Owner(CPLLCSDKDeviceSettings s = null, string name = null) : base(new DriverControllerCreationArgs(), new DriverImplementationResources(), new SOLNOTECBaseDevice(), s, name ?? "Test" + Guid.NewGuid().ToString("N")) { }
 	}
 
 	public enum Mode { Off, HeatCool, [SOLNOTECApi(Id = "eco-mode")] Eco, [EntityValue(Id = "away-x")] Away }

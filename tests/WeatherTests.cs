@@ -5,6 +5,7 @@ using Crestron.DeviceDrivers.EntityModel;
 using Crestron.DeviceDrivers.EntityModel.Data;
 using Crestron.DeviceDrivers.SDK;
 using Crestron.DeviceDrivers.SDK.EntityModel;
+using SOLNOTEC.Support;
 using SOLNOTEC.BaseClass;
 using SOLNOTEC.SDK;
 using SOLNOTEC.SDK.Device;
@@ -51,7 +52,12 @@ public class WeatherTests : IDisposable
 	readonly SOLNOTECWeatherDevice station = new SOLNOTECWeatherDevice { Name = "Roof", isCelsius = true, conditions = "Sunny", hasTemperature = true, temperature = 20, hasHumidity = true, humidity = 50, hasRain = true, hasWind = true };
 	Owner owner;
 
-	public void Dispose() => owner?.Dispose();
+	public void Dispose()
+	{
+		owner?.Dispose();
+		if(owner != null)
+			SOLNOTECFile.Delete(SOLNOTECFile.getSOLNOTECDirectory, owner.Base.SavedFile);
+	}
 
 	void start(CPLLCSDKDeviceSettings settings = null, params (int key, string value)[] values)
 	{

@@ -1,6 +1,9 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Crestron.DeviceDrivers.SDK.EntityModel;
+using Newtonsoft.Json;
+using SOLNOTEC.Support;
 
 namespace SOLNOTEC.SDK.Extension
 {
@@ -15,15 +18,25 @@ namespace SOLNOTEC.SDK.Extension
 		public bool _hasError;
 
 		/// <summary>
-		/// The saved attributes of the UI parts, by key.
+		/// The saved attributes of the UI parts, by key, kept in one file in the data folder.
 		/// </summary>
-		public readonly Dictionary<string, string> Saved = new Dictionary<string, string>();
+		public readonly Dictionary<string, string> Saved;
+
+		public readonly string SavedFile;
 
 		private readonly ICPLLCOwner owner;
 
-		public CPLLCSDKExtensionBase(ICPLLCOwner owner)
+		public CPLLCSDKExtensionBase(ICPLLCOwner owner, string savedFile)
 		{
 			this.owner = owner;
+			SavedFile = savedFile;
+			string path = Path.Combine(SOLNOTECFile.getSOLNOTECDirectory, savedFile);
+			Saved = (File.Exists(path) ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(path)) : null) ?? new Dictionary<string, string>();
+		}
+
+		public void writeSaved()
+		{
+			SOLNOTECFile.WriteAtomic(SOLNOTECFile.getSOLNOTECDirectory, SavedFile, JsonConvert.SerializeObject(Saved));
 		}
 
 		public PropertyChangeTracker PropertyChangeTracker => owner.Entity.PropertyChangeTracker;

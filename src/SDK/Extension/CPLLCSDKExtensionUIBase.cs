@@ -138,6 +138,7 @@ namespace SOLNOTEC.SDK.Extension
 		protected void storeSaved(string key, string value)
 		{
 			saved[get_fullName() + key] = value;
+			owner?.Base?.writeSaved();
 		}
 
 		private System.Collections.Generic.IDictionary<string, string> saved => owner?.Base?.Saved ?? local;

@@ -45,7 +45,7 @@ namespace SOLNOTEC.SDK.Host
             Settings = settings ?? new CPLLCSDKDeviceSettings();
             Name = name;
             Entity = this;
-            Base = new CPLLCSDKExtensionBase(this);
+            Base = new CPLLCSDKExtensionBase(this, name + "." + device?.ID + ".json");
             mgr = new CPLLCIO();
             isEnabled = true;
             initializing = true;
