@@ -119,6 +119,22 @@ public class FanTests : IDisposable
 	}
 
 	[Fact]
+	public void Direction_switch_has_reverse_on_its_on_side()
+	{
+		var f = screenFan(3);
+		f.isReverse = true;
+		var o = owner(f, true);
+		screen(o, f);
+
+		Assert.Contains("on=\"Reverse\" off=\"Forward\"", prop(o, "UIScreenAVunit"));
+		Assert.Equal("True", prop(o, "+DirectionSwitch45Value"));
+		f.calls.Clear();
+		o.InvokeAction("+DirectionSwitch45Forward");
+		o.InvokeAction("+DirectionSwitch45Reverse");
+		Assert.Equal(new[] { "reverse False", "reverse True" }, f.calls);
+	}
+
+	[Fact]
 	public void Screen_page_holds_its_controls_and_a_control_reaches_the_device()
 	{
 		var f = screenFan(3);

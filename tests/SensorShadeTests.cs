@@ -5,6 +5,7 @@ using System.Threading;
 using Crestron.DeviceDrivers.EntityModel.Data;
 using Crestron.DeviceDrivers.EntityModel;
 using Crestron.DeviceDrivers.SDK;
+using Crestron.DeviceDrivers.SDK.EntityModel;
 using SOLNOTEC.BaseClass;
 using SOLNOTEC.SDK;
 using SOLNOTEC.SDK.Device;
@@ -19,6 +20,8 @@ namespace SensorShadeTests
 		public Owner(SOLNOTECBaseDevice d, CPLLCSDKDeviceSettings s = null) : base(new DriverControllerCreationArgs(), new DriverImplementationResources(), d, s, "Test") { }
 
 		public T get<T>(string key) => GetPropertyValue(key).Value.GetValueAs<T>();
+
+		public ConfigurationItemErrors apply(DataDrivenConfigurationController.ApplyConfigurationAction action, string step, IDictionary<string, DriverEntityValue?> values) => ApplyConfigurationItems(action, step, values);
 
 		public void invoke(string action, object value = null) => InvokeAction(action, value == null ? null : new Dictionary<string, DriverEntityValue> { ["value"] = value is long l ? new DriverEntityValue(l) : new DriverEntityValue((double)value) });
 	}
@@ -188,6 +191,19 @@ namespace SensorShadeTests
 				Assert.True(until(() => owner.get<bool>("eiscv.shade.position.closed")));
 				Assert.Equal(new[] { "open", "stop", "close" }, cover.calls);
 				Assert.Equal(0.0, owner.get<double>("eiscv.shade.position"));
+			}
+		}
+
+		[Fact]
+		public void Travel_times_applied_on_the_configuration_screen_reach_the_cover_in_milliseconds()
+		{
+			var cover = new Cover { hasTransition = true };
+			using (var owner = new Owner(cover, new CPLLCSDKDeviceSettings { isDevice = true, promptTransition = true }))
+			{
+				new CPLLCSDKDeviceShade(owner, cover).establishAttributes(owner.apply);
+				var values = new Dictionary<string, DriverEntityValue?> { [SOLNOTECCons.cUiOpeningTime] = new DriverEntityValue(12L), [SOLNOTECCons.cUiClosingTime] = new DriverEntityValue(3L) };
+				Assert.Null(owner.ConfigurationController.ApplyConfigurationItemValues(owner.ConfigurationController.Steps[0], values));
+				Assert.Equal((12000L, 3000L), (cover.transitionOpen, cover.transitionClose));
 			}
 		}
 

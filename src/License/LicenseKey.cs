@@ -48,6 +48,9 @@ namespace SOLNOTEC.License {
 				licenseRequired = SOLNOTECLicenseFiles.licenseRequired(sender);
 				mac = SOLNOTECLicenseKey.MAC();
 
+				isGraceOver = graceSeconds <= 0;
+				graceTimer = new SOLNOTECTimer(graceTimer_onElapsed, graceSeconds * 1000.0, false, true);
+
 				SOLNOTECLicenseFiles.ensureDirs();
 
 				debugFileF = new SOLNOTECFileFlag(SOLNOTECLicensePaths.cDebug, this.sender);
@@ -62,9 +65,6 @@ namespace SOLNOTEC.License {
 				forceFileW.onEvent = watcher_onEvent;
 				forceFileW.onLost = update;
 				forceFileW.Start();
-
-				isGraceOver = graceSeconds <= 0;
-				graceTimer = new SOLNOTECTimer(graceTimer_onElapsed, graceSeconds * 1000.0, false, true);
 
 				update();
 			} catch(Exception e) {

@@ -14,8 +14,6 @@ namespace SOLNOTEC.SDK
     public class CPLLCIO
     {
         public const string cPolling = "Polling";
-        public const string cTransitionOpen = "TransitionOpen";
-        public const string cTransitionClose = "TransitionClose";
         public static readonly string cTempScale = af.ge(-111098042);
         public static readonly string[] tempScales = new string[] { "Celsius", "Fahrenheit" };
 
@@ -66,8 +64,8 @@ namespace SOLNOTEC.SDK
 
         public void addTransition(int openSeconds, int closeSeconds)
         {
-            addNumber(cTransitionOpen, cTransitionOpen, null, openSeconds, 0, 600, false, false);
-            addNumber(cTransitionClose, cTransitionClose, null, closeSeconds, 0, 600, false, false);
+            addNumber(SOLNOTECCons.cUiOpeningTime, SOLNOTECCons.cUiOpeningTime, null, openSeconds, 0, 600, false, false);
+            addNumber(SOLNOTECCons.cUiClosingTime, SOLNOTECCons.cUiClosingTime, null, closeSeconds, 0, 600, false, false);
         }
 
         public void addTempScale(bool required, string description)

@@ -143,8 +143,8 @@ namespace SOLNOTEC.SDK.Device
 						owner, 
 						"+Direction", 
 						45,
-						"Forward",
-						"Reverse"){ hasSequence = true };
+						"Reverse",
+						"Forward"){ hasSequence = true };
 				}
 
 				#endregion

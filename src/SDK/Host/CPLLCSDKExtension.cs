@@ -203,9 +203,17 @@ namespace SOLNOTEC.SDK.Host
             if (Settings.promptIcons) Settings.iconClose = mgr.getString(cIcon);
         }
 
+        /// <summary>
+        /// Copies the applied opening and closing times (seconds) to the cover device (milliseconds).
+        /// </summary>
         public virtual void updateTransition()
         {
             onConsole?.Invoke("updateTransition");
+            if (Device is SOLNOTECCoverDevice cover)
+            {
+                cover.transitionOpen = mgr.getLong(SOLNOTECCons.cUiOpeningTime) * 1000;
+                cover.transitionClose = mgr.getLong(SOLNOTECCons.cUiClosingTime) * 1000;
+            }
         }
 
         public virtual void updateState()
@@ -274,6 +282,10 @@ namespace SOLNOTEC.SDK.Host
             if (hasLicensePrompt)
             {
                 license?.applyKey(true, changed.Contains(cLicenseKey), mgr.getString(cLicenseKey));
+            }
+            if (Settings.promptTransition)
+            {
+                updateTransition();
             }
             return handleApplyConfigurationItemsReturn();
         }
