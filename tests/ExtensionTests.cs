@@ -63,11 +63,12 @@ public class ExtensionTests : IDisposable
 		Assert.Contains(items, i => i.Id == server);
 		Assert.Contains(items, i => i.Id == topic);
 		Assert.Contains(items, i => i.Id == tokenField);
-		Assert.Contains(items, i => i.Id == SOLNOTEC.SDK.Host.CPLLCSDKExtension.cLicenseKey);
+		Assert.Contains(items, i => i.Id == SOLNOTECCons.cLicenseKey);
 		var buttons = items.Where(i => i.Id.StartsWith(item + " ")).ToList();
 		Assert.Equal(70, buttons.Count);
 		Assert.All(buttons, i => Assert.Equal(str.ge(-111143186), i.Description));
-		Assert.Equal(new[] { "Home", "Room", "Pin", "Icon" }, items.Select(i => i.Id).Where(id => new[] { "Home", "Room", "Click", "Fields", "Pin", "Auto", "Feedback", "TileOnly", "Icon", "Polling" }.Contains(id)));
+		var standard = new[] { SOLNOTECCons.cUiHome, SOLNOTECCons.cUiRoom, SOLNOTECCons.cUiClick, "Fields", "Pin", SOLNOTECCons.cUiAuto, SOLNOTECCons.cUiFeedback, SOLNOTECCons.cUiTile, SOLNOTECCons.cUiCloseIcon, SOLNOTECCons.cUiPolling };
+		Assert.Equal(new[] { SOLNOTECCons.cUiHome, SOLNOTECCons.cUiRoom, "Pin", SOLNOTECCons.cUiCloseIcon }, items.Select(i => i.Id).Where(standard.Contains));
 	}
 
 	[Fact]
@@ -186,7 +187,7 @@ public class ExtensionLicenceTests : IDisposable
 	public void The_licence_key_field_reaches_the_licence_check()
 	{
 		string entry = Path.Combine(SOLNOTECLicensePaths.cRoot, "ABCD-1234" + SOLNOTECLicensePaths.cSep + "Program");
-		var values = new Dictionary<string, DriverEntityValue?> { [SOLNOTEC.SDK.Host.CPLLCSDKExtension.cLicenseKey] = new DriverEntityValue("abcd-1234"), [str.ge(-111144654)] = new DriverEntityValue("http://[bad") };
+		var values = new Dictionary<string, DriverEntityValue?> { [SOLNOTECCons.cLicenseKey] = new DriverEntityValue("abcd-1234"), [str.ge(-111144654)] = new DriverEntityValue("http://[bad") };
 
 		ext.ConfigurationController.ApplyConfigurationItemValues(ext.ConfigurationController.Steps[0], values);
 

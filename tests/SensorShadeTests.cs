@@ -55,7 +55,7 @@ namespace SensorShadeTests
 			sensor.establishAttributes((a, s, v) => null);
 			sensor.Link();
 
-			Assert.Contains(owner.ConfigurationController.Items, i => i.Id == CPLLCIO.cPolling);
+			Assert.Contains(owner.ConfigurationController.Items, i => i.Id == SOLNOTECCons.cUiPolling);
 			Assert.False(owner.get<bool>(A.nh82));
 			owner.invoke(A.nh349);
 			owner.invoke(A.nh399);

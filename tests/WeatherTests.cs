@@ -82,13 +82,13 @@ public class WeatherTests : IDisposable
 	{
 		station.temperature = 30;
 		// scale, high temperature, humidity-high limit
-		start(null, (-111098042, CPLLCIO.tempScales[1]), (-111118664, "80"), (-111119410, "70"));
+		start(null, (-111098042, SOLNOTECCons.cScaleFahrenheit), (-111118664, "80"), (-111119410, "70"));
 
 		var ids = owner.ConfigurationController.Items.Select(i => i.Id).ToList();
 		Assert.Contains(k(-111098042), ids);
 		Assert.Contains(k(-111119410), ids);
 		Assert.DoesNotContain(k(-111129310), ids); // UV: not supported
-		Assert.Equal(CPLLCIO.tempScales[1], owner.Settings.tempScale);
+		Assert.Equal(SOLNOTECCons.cScaleFahrenheit, owner.Settings.tempScale);
 		Assert.Contains(k(-111130177), owner.RaisedEvents); // 30 °C is above 80 °F
 		Assert.Equal(new[] { k(-111119730) }, raisedBy(() => station.humidity = 75));
 	}

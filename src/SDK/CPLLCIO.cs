@@ -13,9 +13,7 @@ namespace SOLNOTEC.SDK
     /// </summary>
     public class CPLLCIO
     {
-        public const string cPolling = "Polling";
         public static readonly string cTempScale = af.ge(-111098042);
-        public static readonly string[] tempScales = new string[] { "Celsius", "Fahrenheit" };
 
         private readonly object sync = new object();
         private readonly List<ConfigurationItem> items = new List<ConfigurationItem>();
@@ -59,7 +57,7 @@ namespace SOLNOTEC.SDK
 
         public void addPolling(SOLNOTECBaseDevice device)
         {
-            addNumber(cPolling, cPolling, device?.Name, 60, 1, 3600, false, false);
+            addNumber(SOLNOTECCons.cUiPolling, SOLNOTECCons.cUiPolling, device?.Name, 60, 1, 3600, false, false);
         }
 
         public void addTransition(int openSeconds, int closeSeconds)
@@ -70,7 +68,7 @@ namespace SOLNOTEC.SDK
 
         public void addTempScale(bool required, string description)
         {
-            addList(cTempScale, cTempScale, description, tempScales[0], tempScales, required);
+            addList(cTempScale, cTempScale, description, SOLNOTECCons.cScaleReported, new[] { SOLNOTECCons.cScaleReported, SOLNOTECCons.cScaleFahrenheit, SOLNOTECCons.cScaleCelsius }, required);
         }
 
         private ConfigurationItem add(string key, string name, string description, DriverEntityValueType type, DriverEntityValue defaultValue, bool required)

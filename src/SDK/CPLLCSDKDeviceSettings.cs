@@ -58,14 +58,14 @@ namespace SOLNOTEC.SDK
         public bool inOverview { get; set; }
 
         /// <summary>
-        /// The scale chosen on the configuration screen decides; without a choice the device's own
-        /// scale is kept.
+        /// The scale chosen on the configuration screen decides; without a choice, or As Reported,
+        /// the device's own scale is kept.
         /// </summary>
         public bool isCelsius(bool deviceIsCelsius)
         {
-            if (string.IsNullOrEmpty(tempScale))
+            if (string.IsNullOrEmpty(tempScale) || tempScale == SOLNOTECCons.cScaleReported)
                 return deviceIsCelsius;
-            return tempScale.StartsWith("C", System.StringComparison.OrdinalIgnoreCase);
+            return tempScale == SOLNOTECCons.cScaleCelsius;
         }
     }
 }

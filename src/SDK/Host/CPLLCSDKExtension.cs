@@ -19,16 +19,8 @@ namespace SOLNOTEC.SDK.Host
     /// </summary>
     public class CPLLCSDKExtension : ReflectedAttributeDriverEntity, ICPLLCOwner, ICPLLCConfigurable, IDisposable
     {
-        public const string cLicenseKey = "LicenseKey";
-        public const string cHome = "Home";
-        public const string cRoom = "Room";
-        public const string cClick = "Click";
         public const string cFields = "Fields";
         public const string cPin = "Pin";
-        public const string cAuto = "Auto";
-        public const string cFeedback = "Feedback";
-        public const string cTileOnly = "TileOnly";
-        public const string cIcon = "Icon";
 
         protected CPLLCIO mgr;
 
@@ -128,7 +120,7 @@ namespace SOLNOTEC.SDK.Host
             if (establishSOLNOTEC)
             {
                 hasLicensePrompt = true;
-                mgr.addString(cLicenseKey, Settings.licenseKey, Settings.licenseBundle, string.Empty, false, false);
+                mgr.addString(SOLNOTECCons.cLicenseKey, Settings.licenseKey, Settings.licenseBundle, string.Empty, false, false);
             }
         }
 
@@ -137,16 +129,16 @@ namespace SOLNOTEC.SDK.Host
             onConsole?.Invoke("standardPromptsExtension");
             if (Settings.promptScreen)
             {
-                mgr.addBool(cHome, cHome, Settings.uiTitle, Settings.defHome);
-                mgr.addBool(cRoom, cRoom, Settings.uiTitle, Settings.defRoom);
+                mgr.addBool(SOLNOTECCons.cUiHome, SOLNOTECCons.cUiHome, Settings.uiTitle, Settings.defHome);
+                mgr.addBool(SOLNOTECCons.cUiRoom, SOLNOTECCons.cUiRoom, Settings.uiTitle, Settings.defRoom);
             }
-            if (Settings.promptClick) mgr.addBool(cClick, cClick, null, Settings.defClick);
+            if (Settings.promptClick) mgr.addBool(SOLNOTECCons.cUiClick, SOLNOTECCons.cUiClick, null, Settings.defClick);
             if (Settings.promptFields) mgr.addBool(cFields, cFields, null, false);
             if (Settings.promptPin) mgr.addString(cPin, cPin, null, string.Empty, false, false);
-            if (Settings.promptAuto) mgr.addBool(cAuto, cAuto, null, false);
-            if (Settings.promptFeedback) mgr.addBool(cFeedback, cFeedback, null, Settings.defFeedback);
-            if (Settings.promptTileOnly) mgr.addBool(cTileOnly, cTileOnly, null, Settings.defTileOnly);
-            if (Settings.promptIcons) mgr.addString(cIcon, cIcon, null, Settings.iconClose, false, false);
+            if (Settings.promptAuto) mgr.addBool(SOLNOTECCons.cUiAuto, SOLNOTECCons.cUiAuto, null, false);
+            if (Settings.promptFeedback) mgr.addBool(SOLNOTECCons.cUiFeedback, SOLNOTECCons.cUiFeedback, null, Settings.defFeedback);
+            if (Settings.promptTileOnly) mgr.addBool(SOLNOTECCons.cUiTile, SOLNOTECCons.cUiTile, null, Settings.defTileOnly);
+            if (Settings.promptIcons) mgr.addString(SOLNOTECCons.cUiCloseIcon, SOLNOTECCons.cUiCloseIcon, null, Settings.iconClose, false, false);
             if (Settings.promptPolling) pollingExtension();
         }
 
@@ -195,12 +187,12 @@ namespace SOLNOTEC.SDK.Host
         /// </summary>
         public virtual void initializeUISettings()
         {
-            Settings.hasHome = Settings.promptScreen ? mgr.getBool(cHome) : Settings.defHome;
-            Settings.hasRoom = Settings.promptScreen ? mgr.getBool(cRoom) : Settings.defRoom;
-            Settings.hasClick = Settings.promptClick ? mgr.getBool(cClick) : Settings.defClick;
-            Settings.hasTileOnly = Settings.promptTileOnly ? mgr.getBool(cTileOnly) : Settings.defTileOnly;
+            Settings.hasHome = Settings.promptScreen ? mgr.getBool(SOLNOTECCons.cUiHome) : Settings.defHome;
+            Settings.hasRoom = Settings.promptScreen ? mgr.getBool(SOLNOTECCons.cUiRoom) : Settings.defRoom;
+            Settings.hasClick = Settings.promptClick ? mgr.getBool(SOLNOTECCons.cUiClick) : Settings.defClick;
+            Settings.hasTileOnly = Settings.promptTileOnly ? mgr.getBool(SOLNOTECCons.cUiTile) : Settings.defTileOnly;
             Settings.hasPin = Settings.promptPin && !string.IsNullOrEmpty(mgr.getString(cPin));
-            if (Settings.promptIcons) Settings.iconClose = mgr.getString(cIcon);
+            if (Settings.promptIcons) Settings.iconClose = mgr.getString(SOLNOTECCons.cUiCloseIcon);
         }
 
         /// <summary>
@@ -224,12 +216,12 @@ namespace SOLNOTEC.SDK.Host
 
         public virtual bool initializeHasAuto()
         {
-            return Settings.promptAuto && mgr.getBool(cAuto);
+            return Settings.promptAuto && mgr.getBool(SOLNOTECCons.cUiAuto);
         }
 
         public virtual bool initializeFeedbackOnly()
         {
-            return Settings.promptFeedback ? mgr.getBool(cFeedback) : Settings.defFeedback;
+            return Settings.promptFeedback ? mgr.getBool(SOLNOTECCons.cUiFeedback) : Settings.defFeedback;
         }
 
         public virtual void startPolling()
@@ -281,7 +273,7 @@ namespace SOLNOTEC.SDK.Host
             List<string> changed = mgr.apply(values);
             if (hasLicensePrompt)
             {
-                license?.applyKey(true, changed.Contains(cLicenseKey), mgr.getString(cLicenseKey));
+                license?.applyKey(true, changed.Contains(SOLNOTECCons.cLicenseKey), mgr.getString(SOLNOTECCons.cLicenseKey));
             }
             if (Settings.promptTransition)
             {
