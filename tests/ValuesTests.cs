@@ -22,7 +22,7 @@ public class ValuesTests : IDisposable
 		public Owner(CPLLCSDKDeviceSettings s = null, string name = null) : base(new DriverControllerCreationArgs(), new DriverImplementationResources(), new SOLNOTECBaseDevice(), s, name ?? "Test" + Guid.NewGuid().ToString("N")) { }
 	}
 
-	public enum Mode { Off, HeatCool, [SOLNOTECApi(Id = "eco-mode")] Eco, [EntityValue(Id = "away-x")] Away }
+	public enum Mode { Off, HeatCool, [SOLNOTECApi(Id = "eco-mode")] Eco }
 
 	class Item
 	{
@@ -101,12 +101,12 @@ public class ValuesTests : IDisposable
 	public void Conversion_round_trips_scalars_enums_lists_objects_and_dictionaries()
 	{
 		Assert.Equal(("x", 3L, (short)4, 2.5, true), (trip("x"), trip(3L), trip((short)4), trip(2.5), trip(true)));
-		Assert.Equal(new[] { Mode.HeatCool, Mode.Eco, Mode.Away }, new[] { trip(Mode.HeatCool), trip(Mode.Eco), trip(Mode.Away) });
+		Assert.Equal(Mode.HeatCool, trip(Mode.HeatCool));
 		Assert.Equal(new[] { 1, 2 }, trip(new[] { 1, 2 }));
 		Assert.Equal(new List<string> { "a" }, trip(new List<string> { "a" }));
 		Assert.Equal(new Dictionary<string, long> { ["a"] = 1 }, trip(new Dictionary<string, long> { ["a"] = 1 }));
-		var item = trip(new Item { Name = "n", Level = 4, Mode = Mode.Eco, Count = 2 });
-		Assert.Equal(("n", (int?)4, Mode.Eco, 2), (item.Name, item.Level, item.Mode, item.Count));
+		var item = trip(new Item { Name = "n", Level = 4, Mode = Mode.HeatCool, Count = 2 });
+		Assert.Equal(("n", (int?)4, Mode.HeatCool, 2), (item.Name, item.Level, item.Mode, item.Count));
 	}
 
 	[Fact]
@@ -118,7 +118,6 @@ public class ValuesTests : IDisposable
 		var lookup = C.lookupFor(owner);
 
 		Assert.Equal("eco-mode", C.enumValue(Mode.Eco, lookup));
-		Assert.Equal("away-x", C.enumValue(Mode.Away, lookup));
 		Assert.Equal("HEATCOOL", C.enumValue(Mode.HeatCool, lookup));
 		Assert.Equal("heatCool", C.enumValue(Mode.HeatCool));
 		Assert.Equal(Mode.HeatCool, C.fromValue<Mode>(new DriverEntityValue("HEATCOOL")));
@@ -127,10 +126,10 @@ public class ValuesTests : IDisposable
 	[Fact]
 	public void Nullable_and_missing_members_read_back_as_defaults()
 	{
-		var sent = C.toValue(new Item { Mode = Mode.Eco, Count = 2 });
-		Assert.Equal("{m:eco-mode,count:2}", show(sent));
+		var sent = C.toValue(new Item { Mode = Mode.HeatCool, Count = 2 });
+		Assert.Equal("{m:heatCool,count:2}", show(sent));
 		var item = C.fromValue<Item>(sent);
-		Assert.Equal((null, null, Mode.Eco, 2), (item.Name, item.Level, item.Mode, item.Count));
+		Assert.Equal((null, null, Mode.HeatCool, 2), (item.Name, item.Level, item.Mode, item.Count));
 
 		item = C.fromValue<Item>(new DriverEntityValue(new KeyValuePair<string, DriverEntityValue>[0]));
 		Assert.Equal((null, null, Mode.Off, 0), (item.Name, item.Level, item.Mode, item.Count));

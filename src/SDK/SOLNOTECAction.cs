@@ -29,14 +29,9 @@ namespace SOLNOTEC.SDK
         {
             this.owner = owner;
             Name = name;
-            FriendlyName = friendlyName;
         }
 
         public string Name { get; }
-
-        public string FriendlyName { get; }
-
-        public Type ReturnType { get; private set; }
 
         public void AddParameter<T>(string name, string rangeProperty = null, string typeRef = null, string availableValues = null, bool optional = false, bool nullable = false,
             string tooltip = null, string tolerance = null, string unitsProperty = null, string itemTypeRef = null, DriverEntityValueType itemValueType = DriverEntityValueType.Null)
@@ -50,9 +45,11 @@ namespace SOLNOTEC.SDK
             parameters[name] = DriverEntityValueType.String;
         }
 
+        /// <summary>
+        /// The result is converted from the returned value, so no return type is kept.
+        /// </summary>
         public void AddReturn<T>(string typeRef)
         {
-            ReturnType = typeof(T);
         }
 
         public void Create(bool sequence = false, bool hidden = false)

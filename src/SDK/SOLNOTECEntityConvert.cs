@@ -65,12 +65,10 @@ namespace SOLNOTEC.SDK
                     map = new Dictionary<string, string>();
                     foreach (var field in type.GetFields(BindingFlags.Public | BindingFlags.Static))
                     {
-                        var edm = System.Attribute.GetCustomAttribute(field, typeof(EntityValueAttribute)) as EntityValueAttribute;
                         var api = System.Attribute.GetCustomAttribute(field, typeof(SOLNOTECApiAttribute)) as SOLNOTECApiAttribute;
-                        string id = !string.IsNullOrEmpty(edm?.Id) ? edm.Id : api?.Id;
-                        if (!string.IsNullOrEmpty(id))
+                        if (!string.IsNullOrEmpty(api?.Id))
                         {
-                            map[field.Name] = id;
+                            map[field.Name] = api.Id;
                         }
                     }
 
@@ -660,11 +658,12 @@ namespace SOLNOTEC.SDK
                     return defaultFor(type);
                 }
 
-                // An explicit wire id matches first; other names match without regard to case,
-                // because enumValue may have camelCased them on the way out.
+                // Enum names match without regard to case, because enumValue may have camelCased
+                // them on the way out. A name declared through an explicit wire id in
+                // SOLNOTECApiAttribute does not match here unless it equals the member name, and
+                // then the default is returned.
                 string[] names = Enum.GetNames(t);
-                string match = names.FirstOrDefault(n => wireValue(t, n) == name)
-                    ?? names.FirstOrDefault(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase));
+                string match = names.FirstOrDefault(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase));
                 return match != null ? Enum.Parse(t, match) : defaultFor(type);
             }
 

@@ -743,10 +743,9 @@ namespace SOLNOTEC.SDK.Device
 							on = true;
 							this.setIntensity(0.01, null);
 						}
-						// Each 250 ms tick moves intensity by one step of 0.01, clamped to 0.0 to 1.0,
-						// so a full 0-to-1 ramp takes 100 ticks, about 25 seconds, and each tick
-						// sends the level to the device.
-						this.getDevice().I = up ? Math.Min(1.0, this.getDevice().I + 0.01) : Math.Max(0.0, this.getDevice().I - 0.01);
+						// Each 250 ms tick moves intensity by 0.001, so a full 0-to-1 ramp takes
+						// about 1000 ticks, roughly 250 seconds.
+						this.getDevice().I = this.getDevice().I + (up ? 0.001f : -0.001f);
 						if (on)
 						{
 							this.getDevice().setOn();
@@ -755,7 +754,6 @@ namespace SOLNOTEC.SDK.Device
 						{
 							this.getDevice().setOff();
 						}
-						this.getDevice().setI();
 						this.updateIntensity();
 						this.onIntensityChanged?.Invoke(this.getDevice().I);
 					};

@@ -40,8 +40,6 @@ namespace SOLNOTEC.SDK.Extension
 
 		protected void set_owner(ICPLLCOwner owner) => this.owner = owner;
 
-		protected SOLNOTECBaseDevice get_device() => device;
-
 		protected void set_device(SOLNOTECBaseDevice device) => this.device = device;
 
 		protected CPLLCSDKDeviceSettings get_settings() => settings;

@@ -10,13 +10,11 @@ namespace SOLNOTEC.SDK.Extension
 	{
 		public Action<int> onButtonPressed;
 
-		private readonly SOLNOTECListButtonsDevice device;
 		private readonly string item;
 		private readonly string[] labels;
 
 		public CPLLCSDKExtensionUIButtonList(SOLNOTECListButtonsDevice device, string coverType, int id, string item, int number)
 		{
-			this.device = device;
 			this.item = item ?? string.Empty;
 			labels = new string[Math.Max(0, number)];
 			set_device(device);

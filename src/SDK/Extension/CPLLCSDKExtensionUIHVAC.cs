@@ -130,14 +130,11 @@ namespace SOLNOTEC.SDK.Extension
 		}
 
 		/// <summary>
-		/// A sequence action when the settings offer actions to programming, otherwise an action
-		/// of the page only; its one parameter carries the chosen value.
+		/// An action of the page; its one parameter carries the chosen value.
 		/// </summary>
 		private void addCommand<T>(string name, Action<T> command)
 		{
-			SOLNOTECAction a = get_settings() != null && get_settings().hasActions
-				? SOLNOTECAction.SQ(get_owner(), caControl(name), friendlyName(get_coverCommandName(), name))
-				: SOLNOTECAction.UI(get_owner(), caControl(name));
+			SOLNOTECAction a = SOLNOTECAction.UI(get_owner(), caControl(name));
 			a.AddParameter<T>(SOLNOTECCons.cValue);
 			a.onException = onException;
 			a.onExecuted += (id, parameters) => execute(name, () => command(SOLNOTECAction.getType<T>(parameters, SOLNOTECCons.cValue)));

@@ -70,7 +70,6 @@ namespace SOLNOTEC.SDK.Extension
 			enter.AddParameter<string>(prLocked);
 			enter.onException = onException;
 			enter.onExecuted += (id, parameters) => enterPin(SOLNOTECAction.getString(parameters, prLocked));
-			addSequenceAction(get_fullName() + "Lock", get_fullName(), timerLock);
 		}
 
 		public override string createUI(int indent = 15)

@@ -26,9 +26,6 @@ namespace SOLNOTEC.SDK.Extension
 
 		public bool useSegmented { get; set; }
 
-		/// <summary>
-		/// The slider is drawn in a control group of its own.
-		/// </summary>
 		public bool useGroup { get; set; }
 
 		public void setRange(T minimum, T maximum, T step)
@@ -40,7 +37,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		public override string createUI(int indent = 15)
 		{
-			string line =
+			return
 				CPLLCSDKUIX.uiBeginOfLine("slider", indent) +
 				CPLLCSDKUIX.uiId(get_fullName()) +
 				CPLLCSDKUIX.uiLabel(prLabel) +
@@ -49,7 +46,6 @@ namespace SOLNOTEC.SDK.Extension
 				$" segmented=\"{(useSegmented ? "true" : "false")}\"" +
 				uiCommon() +
 				CPLLCSDKUIX.uiEndofLine(true);
-			return useGroup ? CPLLCSDKUIX.uiControlGroupBegin(indent) + line + CPLLCSDKUIX.uiControlGroupEnd(indent) : line;
 		}
 
 		/// <summary>

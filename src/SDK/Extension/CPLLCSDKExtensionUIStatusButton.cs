@@ -23,10 +23,6 @@ namespace SOLNOTEC.SDK.Extension
 			this.button = button;
 		}
 
-		/// <summary>
-		/// With a sequence the press action is offered to programming under a friendly name;
-		/// without one it is only the panel's action.
-		/// </summary>
 		public bool hasSequence { get; set; }
 
 		public bool hasEvent { get; set; }
@@ -40,8 +36,6 @@ namespace SOLNOTEC.SDK.Extension
 		private string prFeedback => get_fullName() + "Feedback";
 
 		private string caPress => get_fullName() + "Press";
-
-		private string evPressed => get_fullName() + "Pressed";
 
 		public override void establishProperties()
 		{
@@ -57,21 +51,9 @@ namespace SOLNOTEC.SDK.Extension
 			removeAction(caPress);
 			if(!button.hasAction)
 				return;
-			if(hasSequence)
-			{
-				addSequenceAction(caPress, friendlyName(get_coverCommandName(), button.text), pressed);
-				return;
-			}
 			SOLNOTECAction a = SOLNOTECAction.UI(get_owner(), caPress);
 			a.onException = onException;
 			a.onExecuted += (id, parameters) => pressed();
-		}
-
-		public override void establishEvents()
-		{
-			SOLNOTECEvent.Remove(get_owner(), evPressed);
-			if(hasEvent)
-				addEvent(evPressed, friendlyName(get_coverCommandName(), button.text));
 		}
 
 		public override string createUI(int indent = 15)
@@ -109,8 +91,6 @@ namespace SOLNOTEC.SDK.Extension
 		private void pressed()
 		{
 			onConsole?.Invoke(get_fullName() + " pressed");
-			if(hasEvent)
-				raiseEvent(evPressed);
 			onButtonPressed?.Invoke();
 		}
 	}

@@ -15,10 +15,6 @@ namespace SOLNOTEC.SDK.Extension
 		protected List<string> _available = new List<string>();
 		protected bool _hasAvailable;
 
-		public CPLLCSDKExtensionUIValue()
-		{
-		}
-
 		public CPLLCSDKExtensionUIValue(ICPLLCOwner owner, string type, int id, string prefix)
 		{
 			set_owner(owner);
