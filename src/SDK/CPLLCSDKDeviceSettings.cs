@@ -50,7 +50,7 @@ namespace SOLNOTEC.SDK
         public bool hasOpen { get; set; } = true;
         public bool hasClose { get; set; } = true;
         public bool hasEnableDisable { get; set; }
-        public bool hasActions { get; set; } = true;
+        public bool hasActions { get; set; }
         public bool hasEvents { get; set; } = true;
         public bool hasFeedbackActions { get; set; }
         public bool hasMultiState { get; set; }

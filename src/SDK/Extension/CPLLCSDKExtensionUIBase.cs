@@ -135,6 +135,8 @@ namespace SOLNOTEC.SDK.Extension
 
 		protected void storeSaved(string key, string value)
 		{
+			if(saved.TryGetValue(get_fullName() + key, out string stored) && stored == value)
+				return;
 			saved[get_fullName() + key] = value;
 			owner?.Base?.writeSaved();
 		}
