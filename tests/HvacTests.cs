@@ -93,7 +93,7 @@ public class HvacTests : IDisposable
 			Assert.Equal((u.Name, "Cool 21.5°C", "Cool"), (owner.V($"ClimateStatus{100 + i}Text"), owner.V($"ClimateStatus{100 + i}Label"), owner.V($"ClimateStatus{100 + i}Icon")));
 			Assert.Contains($"id=\"ClimateStatus{100 + i}Press\"", page);
 			Assert.Contains($"navigation=\"Navigation:{i + 1}\"", page);
-			Assert.Contains($"<page id=\"Navigation:{i + 1}\"", page);
+			Assert.Contains($"<page id=\"Navigation:{i + 1}\" onplay=\"onplay:{{system:{{subpageView:{{pageId:\"Device:{i + 1}\",", page);
 			Assert.Contains($"id=\"{u.Name}HVAC{1000 + 100 * i}Mode\"", page);
 			Assert.Equal("Cool", owner.V($"{u.Name}HVAC{1000 + 100 * i}ModeValue"));
 

@@ -6,6 +6,7 @@ using Crestron.DeviceDrivers.EntityModel;
 using Crestron.DeviceDrivers.SDK;
 using SOLNOTEC.BaseClass;
 using SOLNOTEC.SDK;
+using SOLNOTEC.SDK.Definitions;
 using SOLNOTEC.SDK.Device;
 using SOLNOTEC.SDK.Host;
 using SOLNOTEC.Support;
@@ -205,6 +206,9 @@ public class LightTests : IDisposable
 	{
 		var (o, l) = linked(new Light { isDimmable = true });
 		var timers = typeof(CPLLCSDKDeviceLight).GetField("transitionTimers", priv).GetValue(l);
+		var transition = (SOLNOTECProperty<LevelTransition>)o.Properties[""];
+		startTransition(l, 0.5, 10);
+		Assert.True(until(() => transition.Value == null));
 
 		startTransition(l, 1.0, 10);
 		lock(timers)
@@ -214,8 +218,8 @@ public class LightTests : IDisposable
 		}
 		Thread.Sleep(100);
 
-		Assert.NotEqual("", o.GetNotifiedValue("").ToString());
-		Assert.True(until(() => o.GetNotifiedValue("").ToString() == ""));
+		Assert.Equal(2.0, transition.Value?.Target);
+		Assert.True(until(() => transition.Value == null));
 		l.Dispose();
 	}
 }

@@ -101,7 +101,8 @@ public class ValuesTests : IDisposable
 	public void Conversion_round_trips_scalars_enums_lists_objects_and_dictionaries()
 	{
 		Assert.Equal(("x", 3L, (short)4, 2.5, true), (trip("x"), trip(3L), trip((short)4), trip(2.5), trip(true)));
-		Assert.Equal(Mode.HeatCool, trip(Mode.HeatCool));
+		Assert.Equal((Mode.HeatCool, Mode.Eco), (trip(Mode.HeatCool), trip(Mode.Eco)));
+		Assert.Equal("x", C.fromValue<string>(C.toValue('x')));
 		Assert.Equal(new[] { 1, 2 }, trip(new[] { 1, 2 }));
 		Assert.Equal(new List<string> { "a" }, trip(new List<string> { "a" }));
 		Assert.Equal(new Dictionary<string, long> { ["a"] = 1 }, trip(new Dictionary<string, long> { ["a"] = 1 }));

@@ -524,7 +524,9 @@ namespace SOLNOTEC.SDK
                 return typed.ToValue(value, lookup);
             }
 
-            return toObjectValue(value, t, lookup);
+            // A framework struct such as a date, guid or char is not object-structured and
+            // travels as its invariant text.
+            return isObject(t) ? toObjectValue(value, t, lookup) : new DriverEntityValue(Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture));
         }
 
         /// <summary>Serialises a structured object by reflecting its entity members.</summary>
@@ -658,12 +660,12 @@ namespace SOLNOTEC.SDK
                     return defaultFor(type);
                 }
 
-                // Enum names match without regard to case, because enumValue may have camelCased
-                // them on the way out. A name declared through an explicit wire id in
-                // SOLNOTECApiAttribute does not match here unless it equals the member name, and
-                // then the default is returned.
+                // An explicit wire id from SOLNOTECApiAttribute matches its member first. Otherwise
+                // enum names match without regard to case, because enumValue may have camelCased
+                // them on the way out.
                 string[] names = Enum.GetNames(t);
-                string match = names.FirstOrDefault(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase));
+                string match = names.FirstOrDefault(n => wireValue(t, n) == name)
+                               ?? names.FirstOrDefault(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase));
                 return match != null ? Enum.Parse(t, match) : defaultFor(type);
             }
 
@@ -725,7 +727,9 @@ namespace SOLNOTEC.SDK
 
                 if (!t.IsArray)
                 {
-                    return instance;
+                    // A target that a List<T> cannot be assigned to, such as a HashSet<T>, is
+                    // built from the gathered items.
+                    return t.IsAssignableFrom(instance.GetType()) ? instance : Activator.CreateInstance(t, instance);
                 }
 
                 Array arrayInstance = Array.CreateInstance(collectionItem, instance.Count);

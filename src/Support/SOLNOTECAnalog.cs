@@ -278,7 +278,7 @@ namespace SOLNOTEC.Support
                             cancelRamp();
 
                             int repeat = timerToken;
-                            timer = new System.Timers.Timer(timerIncrement) { AutoReset = true };
+                            timer = new System.Timers.Timer(Math.Max((int)timerIncrement, 1)) { AutoReset = true };
                             timer.Elapsed += (s, a) =>
                             {
                                 lock (padlock)

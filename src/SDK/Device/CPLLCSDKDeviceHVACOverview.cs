@@ -23,7 +23,7 @@ namespace SOLNOTEC.SDK.Device
         private readonly CPLLCSDKExtensionUIPinCode _uiPinCode;
         private readonly List<CPLLCSDKExtensionUIStatusButton> _buttons = new List<CPLLCSDKExtensionUIStatusButton>();
         private readonly List<(CPLLCHVACDevice device, CPLLCSDKExtensionUIHVAC extension)> _overviewItems = new List<(CPLLCHVACDevice device, CPLLCSDKExtensionUIHVAC extension)>();
-        private readonly Dictionary<string, string> _labelsByDeviceID = new Dictionary<string, string>();
+        private readonly Dictionary<string, string> _labelsByDeviceID = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         private bool _connected;
         private bool _establishedProperties;
@@ -156,9 +156,9 @@ namespace SOLNOTEC.SDK.Device
                 {
                     foreach ((CPLLCHVACDevice device, CPLLCSDKExtensionUIHVAC extension) in _overviewItems)
                         connectOverviewItem((device, extension));
-                }
 
-                _connected = true;
+                    _connected = true;
+                }
             }
             catch (Exception ex)
             {
@@ -483,7 +483,7 @@ namespace SOLNOTEC.SDK.Device
                 // Each device page runs an onplay that opens that device's "Device:n" subpage with
                 // the "Overview" subpage.
                 content2.Append(
-                    CPLLCSDKUIX.uiPageBegin(generateButtonNavigation(i), "onplay:{system:{subpageView:{pageId:" + generateSubPage(i) + ",subPageId:\"Overview\"}}}") +
+                    CPLLCSDKUIX.uiPageBegin(generateButtonNavigation(i), "onplay:{system:{subpageView:{pageId:\"" + generateSubPage(i) + "\",subPageId:\"Overview\"}}}") +
                         CPLLCSDKUIX.uiControlGroupBegin(12) +
                             items[i].extension.createUI(15) +
                         CPLLCSDKUIX.uiControlGroupEnd(12) +
