@@ -139,10 +139,11 @@ public class FanTests : IDisposable
 	{
 		var f = screenFan(3);
 		var o = owner(f, true);
+		o.nd.apply(new Dictionary<string, DriverEntityValue?> { [CPLLCSDKExtension.cPin] = new DriverEntityValue("1234") });
 		screen(o, f);
 
 		string page = prop(o, "UIScreenAVunit");
-		foreach(var control in new[] { "FanToggle30", "+SpeedSlider40", "+DirectionSwitch45", "+Eco ModeSwitch65", "+LightToggleSlider70", "+Sleep Timer", "+Preset Mode" })
+		foreach(var control in new[] { "pincode", "FanToggle30", "+SpeedSlider40", "+DirectionSwitch45", "+Eco ModeSwitch65", "+LightToggleSlider70", "+Sleep Timer", "+Preset Mode" })
 			Assert.Contains(control, page);
 		Assert.Contains("segmented=\"true\"", page);
 

@@ -117,6 +117,15 @@ public class WeatherTests : IDisposable
 	}
 
 	[Fact]
+	public void The_first_strike_after_start_fires_the_lightning_event()
+	{
+		station.hasLightning = true;
+		start();
+
+		Assert.Equal(new[] { k(-111128987) }, raisedBy(() => { station.lightningTime = DateTime.Now; station.lightningDistance = 3; }));
+	}
+
+	[Fact]
 	public void The_page_refreshes_while_enabled_and_licensed_and_freezes_while_disabled()
 	{
 		start(new CPLLCSDKDeviceSettings { hasEnableDisable = true });

@@ -847,11 +847,8 @@ namespace SOLNOTEC.SDK.Device
 			_EnableDisable?.retrieveAttributes();
 
 			// The saved enable state is applied again after attributes are loaded, so the screen
-			// matches the restored setting.
-			if (_EnableDisable != null)
-			{
-				enableDisableUI(_EnableDisable.State);
-			}
+			// matches the restored setting and the pin; without the control it is always enabled.
+			enableDisableUI(_EnableDisable?.State ?? true);
 
 			_LightUI?.retrieveAttributes();
 			_LightWithoutLevelUI?.retrieveAttributes();

@@ -383,7 +383,7 @@ namespace SOLNOTEC.SDK.Device
         private double? stationElevation;
         private double? tempHigh;
         private double? tempLow;
-        private DateTime lastLightningTime = DateTime.MinValue;
+        private DateTime? lastLightningTime;
 
         private static readonly string[] compassPoints = new string[]
         {
@@ -825,7 +825,7 @@ namespace SOLNOTEC.SDK.Device
                     // The first lightning time seen after start or reconfiguration only records a
                     // baseline, so a strike that happened before the driver loaded does not fire
                     // the event.
-                    var isFirst = lastLightningTime == DateTime.MinValue;
+                    var isFirst = lastLightningTime == null;
                     lastLightningTime = weatherDevice().lightningTime;
                     // A distance limit of zero means any strike counts as in range; otherwise the
                     // distance is compared after conversion to km or miles.
