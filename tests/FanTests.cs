@@ -139,7 +139,7 @@ public class FanTests : IDisposable
 	{
 		var f = screenFan(3);
 		var o = owner(f, true);
-		o.nd.apply(new Dictionary<string, DriverEntityValue?> { [CPLLCSDKExtension.cPin] = new DriverEntityValue("1234") });
+		o.ConfigurationFields.apply(new Dictionary<string, DriverEntityValue?> { [CPLLCSDKExtension.cPin] = new DriverEntityValue("1234") });
 		screen(o, f);
 
 		string page = prop(o, "UIScreenAVunit");

@@ -57,7 +57,7 @@ namespace SOLNOTEC.SDK
         bool isLicensed { get; set; }
         bool isInitialized { get; set; }
         bool initializing { get; set; }
-        CPLLCIO nd { get; set; }
+        CPLLCIO ConfigurationFields { get; set; }
         bool isEnabled { get; set; }
         DriverControllerCreationArgs Args { get; set; }
         DriverImplementationResources Resources { get; set; }

@@ -88,10 +88,10 @@ namespace SOLNOTEC.SDK
         /// </summary>
         public static SOLNOTECAction UI(ICPLLCOwner owner, string name)
         {
-            return SQ(owner, name, null);
+            return Sequence(owner, name, null);
         }
 
-        public static SOLNOTECAction SQ(ICPLLCOwner owner, string name, string friendlyName)
+        public static SOLNOTECAction Sequence(ICPLLCOwner owner, string name, string friendlyName)
         {
             Remove(owner, name);
             var a = new SOLNOTECAction(owner, name, friendlyName);

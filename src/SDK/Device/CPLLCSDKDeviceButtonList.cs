@@ -68,14 +68,14 @@ namespace SOLNOTEC.SDK.Device
             try
             {
                 this.onConsole?.Invoke($"[{this.item}]  establish attributes buttons = {this.number}");
-                this.owner.nd.addStep(this.item);
+                this.owner.ConfigurationFields.addStep(this.item);
                 this.owner.beginExtension(true, true);
                 this.owner.standardPromptsExtension();
                 for (int b = 0; b < this.number; b++)
                 {
                     for (int p = 0; p < this.Parameters.Length; p++)
                     {
-                        this.owner.nd.addString(this.key(b, p), this.key(b, p), this.Example, string.Empty, false, false);
+                        this.owner.ConfigurationFields.addString(this.key(b, p), this.key(b, p), this.Example, string.Empty, false, false);
                     }
                 }
                 this.addAttributes?.Invoke();
@@ -92,7 +92,7 @@ namespace SOLNOTEC.SDK.Device
             this.onConsole?.Invoke($"[{this.item}]  retrieve attributes");
             for (int b = 0; b < this.number; b++)
             {
-                this.values[b] = Enumerable.Range(0, this.Parameters.Length).Select(p => (this.owner.nd.getString(this.key(b, p)) ?? string.Empty).Trim()).ToArray();
+                this.values[b] = Enumerable.Range(0, this.Parameters.Length).Select(p => (this.owner.ConfigurationFields.getString(this.key(b, p)) ?? string.Empty).Trim()).ToArray();
             }
             this._list.setLabels(this.values.Select(v => v.Length > 0 ? v[0] : string.Empty).ToArray());
         }

@@ -517,8 +517,8 @@ namespace SOLNOTEC.SDK.Device
 
                 getOwner().beginExtension();
 
-                getOwner().nd.addStep("Get Attributes / establish Properties");
-                getOwner().nd.addPolling(_device);
+                getOwner().ConfigurationFields.addStep("Get Attributes / establish Properties");
+                getOwner().ConfigurationFields.addPolling(_device);
 
                 getOwner().endExtension(func);
             }

@@ -307,8 +307,8 @@ namespace SOLNOTEC.SDK.Device
 					}));
 				}
 				this.getOwner().beginExtension(false, false);
-				this.getOwner().nd.addStep(""/*Obfuscated string*/);
-				this.getOwner().nd.addPolling(this.getDevice());
+				this.getOwner().ConfigurationFields.addStep(""/*Obfuscated string*/);
+				this.getOwner().ConfigurationFields.addPolling(this.getDevice());
 				this.getOwner().endExtension(func);
 			}
 			catch (Exception ex)

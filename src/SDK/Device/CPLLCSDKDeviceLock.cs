@@ -294,7 +294,7 @@ namespace SOLNOTEC.SDK.Device
 					}));
 				}
 				this.owner.beginExtension(false, false);
-				this.owner.nd.addStep("factory");
+				this.owner.ConfigurationFields.addStep("factory");
 				this.owner.standardPromptsExtension();
 				this.owner.endExtension(func);
 			}

@@ -624,8 +624,8 @@ namespace SOLNOTEC.SDK.Device
             SOLNOTECAction.Remove(owner(), District.A.nh395);
             SOLNOTECAction.Remove(owner(), District.A.nh399);
             // Re-intiialize
-            SOLNOTECAction.SQ(owner(), District.A.nh395, District.A.nh403).onExecuted += SetOn;
-            SOLNOTECAction.SQ(owner(), District.A.nh399, District.A.nh407).onExecuted += SetOff;
+            SOLNOTECAction.Sequence(owner(), District.A.nh395, District.A.nh403).onExecuted += SetOn;
+            SOLNOTECAction.Sequence(owner(), District.A.nh399, District.A.nh407).onExecuted += SetOff;
         }
 
         private void prepareSet(bool value)
@@ -654,8 +654,8 @@ namespace SOLNOTEC.SDK.Device
                 // Begin
                 owner().beginExtension();
                 // Polling
-                owner().nd.addStep(District.A.nh10);
-                owner().nd.addPolling(device());
+                owner().ConfigurationFields.addStep(District.A.nh10);
+                owner().ConfigurationFields.addPolling(device());
                 // End
                 owner().endExtension(func);
             }

@@ -218,18 +218,18 @@ namespace SOLNOTEC.SDK.Device
                 onConsole?.Invoke($"{this.GetType().Name}: ESTABLISH ATTRIBUTES - POLLING {device.Name}, {owner.isTesting}, {device.Model}, {device.ID}, {owner}");
 
                 owner.beginExtension();
-                owner.nd.addStep("Shades");
+                owner.ConfigurationFields.addStep("Shades");
 
 
                 if (device.hasPolling)
                 {
-                    owner.nd.addPolling(device);
+                    owner.ConfigurationFields.addPolling(device);
                 }
 
                 if (settings.promptTransition)
                 {
                     // Every transition prompt uses the fixed values 5 and 5.
-                    owner.nd.addTransition(5, 5);
+                    owner.ConfigurationFields.addTransition(5, 5);
                 }
 
                 // endExtension must follow beginExtension; an exception before it skips

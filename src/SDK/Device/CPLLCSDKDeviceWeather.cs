@@ -198,38 +198,38 @@ namespace SOLNOTEC.SDK.Device
                 pinCode().establishAttributes();
                 enableDisable()?.establishAttributes();
 
-                deviceOwner().nd.addTempScale(false, af.ge(-111117641));
+                deviceOwner().ConfigurationFields.addTempScale(false, af.ge(-111117641));
 
                 if (weatherDevice().hasLightning)
                 {
-                    deviceOwner().nd.addNumber(af.ge(-111117722), af.ge(-111118946), af.ge(-111118921),
+                    deviceOwner().ConfigurationFields.addNumber(af.ge(-111117722), af.ge(-111118946), af.ge(-111118921),
                         10, 0, 100, false, false);
                 }
 
                 if (weatherDevice().hasWind)
                 {
-                    deviceOwner().nd.addNumber(af.ge(-111119052), af.ge(-111119068), af.ge(-111119019),
+                    deviceOwner().ConfigurationFields.addNumber(af.ge(-111119052), af.ge(-111119068), af.ge(-111119019),
                         0, 0, 200, false, false);
                 }
 
                 if (weatherDevice().hasAlerts)
                 {
-                    deviceOwner().nd.addList(af.ge(-111119105), af.ge(-111119341), af.ge(-111119356), alertSeverities[0], alertSeverities, false);
-                    deviceOwner().nd.addString(af.ge(-111118417), af.ge(-111118371), af.ge(-111118342), string.Empty, false, false);
+                    deviceOwner().ConfigurationFields.addList(af.ge(-111119105), af.ge(-111119341), af.ge(-111119356), alertSeverities[0], alertSeverities, false);
+                    deviceOwner().ConfigurationFields.addString(af.ge(-111118417), af.ge(-111118371), af.ge(-111118342), string.Empty, false, false);
                 }
 
                 if (weatherDevice().hasTemperature)
                 {
-                    deviceOwner().nd.addString(af.ge(-111118664), af.ge(-111118677), af.ge(-111118654), string.Empty, false, false);
-                    deviceOwner().nd.addString(af.ge(-111118724), af.ge(-111118738), af.ge(-111120000), string.Empty, false, false);
+                    deviceOwner().ConfigurationFields.addString(af.ge(-111118664), af.ge(-111118677), af.ge(-111118654), string.Empty, false, false);
+                    deviceOwner().ConfigurationFields.addString(af.ge(-111118724), af.ge(-111118738), af.ge(-111120000), string.Empty, false, false);
                 }
 
                 // Only thresholds that the device supports are added as attributes.
                 foreach (var threshold in getThresholds().Where(t => t.isSupported() == true))
-                    deviceOwner().nd.addString(threshold.key, threshold.name, threshold.description, string.Empty, false, false);
+                    deviceOwner().ConfigurationFields.addString(threshold.key, threshold.name, threshold.description, string.Empty, false, false);
 
                 if (weatherDevice().hasPressure && weatherDevice().isStationPressure)
-                    deviceOwner().nd.addString(af.ge(-111120068), af.ge(-111111999), af.ge(-111120084), string.Empty, false, false);
+                    deviceOwner().ConfigurationFields.addString(af.ge(-111120068), af.ge(-111111999), af.ge(-111120084), string.Empty, false, false);
 
                 addAttributes?.Invoke();
 
@@ -252,17 +252,17 @@ namespace SOLNOTEC.SDK.Device
             enableDisable()?.retrieveAttributes();
             enableDisableUI(enableDisable()?.State ?? true);
 
-            deviceSettings().tempScale = deviceOwner().nd.getString(af.ge(-111098042));
-            lightningDistanceLimit = weatherDevice().hasLightning ? deviceOwner().nd.getLong(af.ge(-111117722)) : 0;
-            windLimit = weatherDevice().hasWind ? deviceOwner().nd.getLong(af.ge(-111119052)) : 0;
+            deviceSettings().tempScale = deviceOwner().ConfigurationFields.getString(af.ge(-111098042));
+            lightningDistanceLimit = weatherDevice().hasLightning ? deviceOwner().ConfigurationFields.getLong(af.ge(-111117722)) : 0;
+            windLimit = weatherDevice().hasWind ? deviceOwner().ConfigurationFields.getLong(af.ge(-111119052)) : 0;
             tempHigh = weatherDevice().hasTemperature
-                ? parseNumber(deviceOwner().nd.getString(af.ge(-111118664)))
+                ? parseNumber(deviceOwner().ConfigurationFields.getString(af.ge(-111118664)))
                 : (double?)null;
             tempLow = weatherDevice().hasTemperature
-                ? parseNumber(deviceOwner().nd.getString(af.ge(-111118724)))
+                ? parseNumber(deviceOwner().ConfigurationFields.getString(af.ge(-111118724)))
                 : (double?)null;
             var pr = weatherDevice().isStationPressure
-                ? parseNumber(deviceOwner().nd.getString(af.ge(-111120068)))
+                ? parseNumber(deviceOwner().ConfigurationFields.getString(af.ge(-111120068)))
                 : (double?)null;
             // The entered elevation is taken as metres in metric mode and as feet otherwise, where
             // 0.3048 converts it to metres; for example 1000 feet becomes 304.8 m.
@@ -272,12 +272,12 @@ namespace SOLNOTEC.SDK.Device
 
             // An unknown or missing severity choice gives IndexOf -1, which Math.Max turns into 0,
             // the lowest rank.
-            minimumSeverity = weatherDevice().hasAlerts ? Math.Max(0, Array.IndexOf(alertSeverities, deviceOwner().nd.getString(af.ge(-111119105)) ?? string.Empty)) : 0;
+            minimumSeverity = weatherDevice().hasAlerts ? Math.Max(0, Array.IndexOf(alertSeverities, deviceOwner().ConfigurationFields.getString(af.ge(-111119105)) ?? string.Empty)) : 0;
             // Clearing the seen ids makes the next alert pass a baseline pass with no issued
             // triggers.
             seenAlertIds = null;
             customAlertEvents = weatherDevice().hasAlerts
-                ? (deviceOwner().nd.getString(af.ge(-111118417)) ?? string.Empty).Split(',').Select(t => t.Trim()).Where(t => t != string.Empty).Distinct(StringComparer.OrdinalIgnoreCase).ToList()
+                ? (deviceOwner().ConfigurationFields.getString(af.ge(-111118417)) ?? string.Empty).Split(',').Select(t => t.Trim()).Where(t => t != string.Empty).Distinct(StringComparer.OrdinalIgnoreCase).ToList()
                 : new List<string>();
 
             // Change events are reset so that their next Update reports the current state afresh
@@ -289,7 +289,7 @@ namespace SOLNOTEC.SDK.Device
             {
                 // Limits are parsed with invariant culture, so a comma decimal separator is not
                 // accepted and gives a null limit.
-                t.limit = t.isSupported() ? parseNumber(deviceOwner().nd.getString(t.key)) : null;
+                t.limit = t.isSupported() ? parseNumber(deviceOwner().ConfigurationFields.getString(t.key)) : null;
                 t.changeEvent?.Reset();
             }
             tempHighEvent()?.Reset(); tempLowEvent()?.Reset(); windEvent()?.Reset();

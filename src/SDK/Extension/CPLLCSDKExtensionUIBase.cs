@@ -159,7 +159,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		protected void addSequenceAction(string name, string friendlyName, Action handler)
 		{
-			SOLNOTECAction a = SOLNOTECAction.SQ(owner, name, friendlyName);
+			SOLNOTECAction a = SOLNOTECAction.Sequence(owner, name, friendlyName);
 			a.onException = onException;
 			a.onExecuted += (id, parameters) => handler();
 		}

@@ -48,12 +48,12 @@ namespace SOLNOTEC.SDK.Extension
 
 		public override void establishAttributes()
 		{
-			get_owner().nd.addString(Host.CPLLCSDKExtension.cPin, Host.CPLLCSDKExtension.cPin, get_settings()?.uiTitle, string.Empty, false, false);
+			get_owner().ConfigurationFields.addString(Host.CPLLCSDKExtension.cPin, Host.CPLLCSDKExtension.cPin, get_settings()?.uiTitle, string.Empty, false, false);
 		}
 
 		public override void retrieveAttributes()
 		{
-			pin = (get_owner().nd.getString(Host.CPLLCSDKExtension.cPin) ?? string.Empty).Trim();
+			pin = (get_owner().ConfigurationFields.getString(Host.CPLLCSDKExtension.cPin) ?? string.Empty).Trim();
 			hasPinCode = pin.Length > 0;
 			locked = true;
 		}
@@ -66,7 +66,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		public override void establishActions()
 		{
-			SOLNOTECAction enter = SOLNOTECAction.SQ(get_owner(), get_fullName() + "Enter", get_fullName());
+			SOLNOTECAction enter = SOLNOTECAction.Sequence(get_owner(), get_fullName() + "Enter", get_fullName());
 			enter.AddParameter<string>(prLocked);
 			enter.onException = onException;
 			enter.onExecuted += (id, parameters) => enterPin(SOLNOTECAction.getString(parameters, prLocked));

@@ -110,7 +110,7 @@ namespace SOLNOTEC.SDK.Extension
 		public override void establishActions()
 		{
 			string name = SequenceName ?? get_fullName();
-			SOLNOTECAction a = SOLNOTECAction.SQ(get_owner(), name, name);
+			SOLNOTECAction a = SOLNOTECAction.Sequence(get_owner(), name, name);
 			a.AddParameter<T>(prValue);
 			a.onException = onException;
 			a.onExecuted += (id, parameters) => handleValue(SOLNOTECAction.getType<T>(parameters, prValue));

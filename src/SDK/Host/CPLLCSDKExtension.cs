@@ -72,7 +72,7 @@ namespace SOLNOTEC.SDK.Host
         public bool initializing { get; set; }
         public bool isEnabled { get; set; }
         public bool isPolling { get; private set; }
-        public CPLLCIO nd { get => mgr; set => mgr = value; }
+        public CPLLCIO ConfigurationFields { get => mgr; set => mgr = value; }
         public DriverControllerCreationArgs Args { get; set; }
         public DriverImplementationResources Resources { get; set; }
         public DataDrivenConfigurationController ConfigurationController { get; set; }
