@@ -206,13 +206,13 @@ namespace SOLNOTEC.Support
             return (ushort)(percentage * Crestron1Percent);
         }
 
-        public static ushort FromCrestron(ushort percentage)
+        public static ushort FromCrestron(ushort value)
         {
-            if (percentage == Crestron100Percent) return 100;
+            if (value == Crestron100Percent) return 100;
             // Rounds to the nearest percent; 100 percent is special-cased because 65535 / 658
             // would round to 100 anyway, but values between 99 and 100 percent may still round to
             // 99.
-            return (ushort)((percentage / (float)Crestron1Percent) + 0.5f);
+            return (ushort)((value / (float)Crestron1Percent) + 0.5f);
         }
 
         public static short Scale(short value, short inLow, short inHigh, short outLow, short outHigh)
@@ -224,20 +224,20 @@ namespace SOLNOTEC.Support
             return (short)((((float)(value - inLow) / (inHigh - inLow)) * (outHigh - outLow)) + outLow);
         }
 
-        public ushort IncrementCrestron(ushort percentage)
+        public ushort IncrementCrestron(ushort value)
         {
-            if (percentage < Max)
-                percentage++;
+            if (value < Max)
+                value++;
 
-            return percentage;
+            return value;
         }
 
-        public ushort DecrementCrestron(ushort percentage)
+        public ushort DecrementCrestron(ushort value)
         {
-            if (percentage > Min)
-                percentage--;
+            if (value > Min)
+                value--;
 
-            return percentage;
+            return value;
         }
 
         /// <summary>

@@ -20,18 +20,18 @@ namespace SOLNOTEC.Support
 
             // If the full directory exists nothing else is checked; otherwise the parent is
             // created first, then the directory.
-            DirectoryInfo checkDirectory = new DirectoryInfo(str.ge(-111091853));
+            DirectoryInfo directory = new DirectoryInfo(str.ge(-111091853));
 
-            if (checkDirectory.Exists)
+            if (directory.Exists)
                 return;
 
-            DirectoryInfo createDirectory = new DirectoryInfo(str.ge(-111022908));
+            DirectoryInfo parentDirectory = new DirectoryInfo(str.ge(-111022908));
 
-            if (!createDirectory.Exists)
-                createDirectory.Create();
+            if (!parentDirectory.Exists)
+                parentDirectory.Create();
 
-            if (!checkDirectory.Exists)
-                checkDirectory.Create();
+            if (!directory.Exists)
+                directory.Create();
         }
 
         public static void EnsureDirectory(string directory)

@@ -24,9 +24,9 @@ namespace SOLNOTEC.Support
             file_ = fileName;
         }
 
-        private void setIsSet(bool b)
+        private void setIsSet(bool value)
         {
-            isSet_ = b;
+            isSet_ = value;
         }
 
         public bool isSet

@@ -8,7 +8,7 @@ namespace SOLNOTEC.SDK.Extension
 	/// </summary>
 	public class CPLLCSDKExtensionUIDropDown : CPLLCSDKExtensionUIValue<string>
 	{
-		private bool bpu;
+		private bool choiceEvents;
 
 		public CPLLCSDKExtensionUIDropDown(
 			ICPLLCOwner owner,
@@ -26,7 +26,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		public CPLLCSDKDeviceSettings Settings { get => get_settings(); set => set_settings(value); }
 
-		public bool hasChoiceEvents { get => bpu; set => bpu = value; }
+		public bool hasChoiceEvents { get => choiceEvents; set => choiceEvents = value; }
 
 		public override void establishAttributes()
 		{
@@ -82,7 +82,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		public override string createUI(int indent = 15)
 		{
-			onConsole?.Invoke(string.Format(af.ge(-111124861), (object)Id, (object)get_fullName(), (object)indent));
+			onConsole?.Invoke(string.Format(af.ge(-111124861), Id, get_fullName(), indent));
 			return
 				CPLLCSDKUIX.uiBeginOfLine(af.ge(-111128459), indent) +
 				CPLLCSDKUIX.uiId(Id) +
@@ -103,7 +103,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		private string get_dropDownEventName(int index)
 		{
-			return string.Format(af.ge(-111101886), (object)Id, (object)index);
+			return string.Format(af.ge(-111101886), Id, index);
 		}
 	}
 }

@@ -12,9 +12,9 @@ namespace SOLNOTEC.SDK.Extension
 		public const int totalIDs = 0;
 		public Action<bool> onValueChanged;
 
-		private CPLLCSDKUIXButton bpy;
+		private CPLLCSDKUIXButton deviceButtonOn;
 
-		private CPLLCSDKUIXButton bpz;
+		private CPLLCSDKUIXButton deviceButtonOff;
 
 		public CPLLCSDKExtensionUIFeedback(
 			ICPLLCOwner owner,
@@ -38,27 +38,27 @@ namespace SOLNOTEC.SDK.Extension
 
 		private CPLLCSDKUIXButton get_deviceButtonOn()
 		{
-			return bpy;
+			return deviceButtonOn;
 		}
 
 		private void set_deviceButtonOn(CPLLCSDKUIXButton button)
 		{
-			bpy = button;
+			deviceButtonOn = button;
 		}
 
 		private CPLLCSDKUIXButton get_deviceButtonOff()
 		{
-			return bpz;
+			return deviceButtonOff;
 		}
 
 		private void set_deviceButtonOff(CPLLCSDKUIXButton button)
 		{
-			bpz = button;
+			deviceButtonOff = button;
 		}
 
-		public string caOn { get => string.Format(af.ge(-111127684), (object)get_coverCommandName()); }
+		public string caOn { get => string.Format(af.ge(-111127684), get_coverCommandName()); }
 
-		public string caOff { get => string.Format(af.ge(-111127918), (object)get_coverCommandName()); }
+		public string caOff { get => string.Format(af.ge(-111127918), get_coverCommandName()); }
 
 		public override void Dispose()
 		{
@@ -72,7 +72,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		public override void establishActions()
 		{
-			onConsole?.Invoke(string.Format(af.ge(-111115451), (object)Id, (object)get_fullName(), (object)get_settings().hasFeedbackActions));
+			onConsole?.Invoke(string.Format(af.ge(-111115451), Id, get_fullName(), get_settings().hasFeedbackActions));
 			// With feedback actions turned off, both actions are removed so earlier registrations
 			// do not linger.
 			if(!get_settings().hasFeedbackActions)
@@ -89,7 +89,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		virtual protected void handleFeedback(bool state)
 		{
-			onConsole?.Invoke(string.Format(af.ge(-111127887), (object)Id, (object)get_fullName(), (object)state));
+			onConsole?.Invoke(string.Format(af.ge(-111127887), Id, get_fullName(), state));
 			// Only forwards the state; nothing is stored or deduplicated, so each action call
 			// notifies again.
 			onValueChanged?.Invoke(state);
