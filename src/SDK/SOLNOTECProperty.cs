@@ -232,7 +232,7 @@ namespace SOLNOTEC.SDK
                 // the switch alone.
                 if (PropertyTypeRef == PropertyTypes.Enum || PropertyTypeRef == PropertyTypes.Object || PropertyTypeRef == PropertyTypes.Objects)
                 {
-                    SOLNOTECEntityConvert.describe(typeof(T), out DriverEntityValueType vt, out DriverEntityValueType valueType, out string typeLocName, out string describedTypeRef);
+                    SOLNOTECEntityConvert.describe(typeof(T), out DriverEntityValueType _, out DriverEntityValueType describedItemValueType, out string describedTypeRef, out string describedItemTypeRef);
                     if (Owner != null)
                     {
                         // A type definition is registered only when neither typeref nor
@@ -247,12 +247,12 @@ namespace SOLNOTEC.SDK
                     // single object or enum it becomes the property's own type reference.
                     if (PropertyTypeRef == PropertyTypes.Objects || SOLNOTECEntityConvert.isDictionary(typeof(T)))
                     {
-                        itemValueType = valueType;
-                        itemTypeRef = itemTypeRef ?? describedTypeRef;
+                        itemValueType = describedItemValueType;
+                        itemTypeRef = itemTypeRef ?? describedItemTypeRef;
                     }
                     else
                     {
-                        typeref = typeref ?? typeLocName;
+                        typeref = typeref ?? describedTypeRef;
                     }
                     // The fields are reassigned because the defaults above may have filled the
                     // locals, and getValue reports these fields.
@@ -260,7 +260,7 @@ namespace SOLNOTEC.SDK
                     this.itemTypeRef = itemTypeRef;
                 }
 
-                DriverEntityLocalizedString name2 = new DriverEntityLocalizedString();
+                DriverEntityLocalizedString localizedName = new DriverEntityLocalizedString();
 
                 if (Entity != null)
                 {
@@ -290,7 +290,7 @@ namespace SOLNOTEC.SDK
                 // reach the framework only through the named properties in the definition.
                 DriverEntityTypeDefinition propType = (typeRef == null) ? new DriverEntityTypeDefinition(entityValueType, itemValueType, itemTypeRef, rangeValue, units, availValues, null) : null;
 
-                DriverEntityPropertyDefinition definition = new DriverEntityPropertyDefinition(name2, typeRef, propType, range, relativeRange, unitsProperty, avail);
+                DriverEntityPropertyDefinition definition = new DriverEntityPropertyDefinition(localizedName, typeRef, propType, range, relativeRange, unitsProperty, avail);
 
                 // Metadata is omitted entirely when prog, ui and refresh are all false.
                 DriverEntityPropertyMetadata metadata = prog || ui || refresh ? new DriverEntityPropertyMetadata(prog, ui, refresh) : null;

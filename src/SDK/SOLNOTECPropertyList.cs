@@ -130,12 +130,12 @@ namespace SOLNOTEC.SDK
 
                 Entity = Owner?.Entity;
 
-                SOLNOTECEntityConvert.describe(typeof(T), out DriverEntityValueType vt, out DriverEntityValueType valueType, out string typeLocName, out string typeRef);
+                SOLNOTECEntityConvert.describe(typeof(T), out DriverEntityValueType itemValueType, out DriverEntityValueType _, out string describedTypeRef, out string _);
                 if (_itemValueType != DriverEntityValueType.Null)
                 {
                     // An explicit item value type from the constructor wins over the one derived
                     // from T.
-                    vt = _itemValueType;
+                    itemValueType = _itemValueType;
                 }
 
                 if (Owner != null)
@@ -150,15 +150,15 @@ namespace SOLNOTEC.SDK
 
                 // A caller-supplied reference takes precedence over the localized type name
                 // derived from T.
-                propertyTypeRef = itemTypeRef ?? typeLocName;
+                propertyTypeRef = itemTypeRef ?? describedTypeRef;
 
-                DriverEntityLocalizedString name2 = new DriverEntityLocalizedString();
+                DriverEntityLocalizedString localizedName = new DriverEntityLocalizedString();
 
-                // The property is always declared as a List whose items are of type vt. Only the
+                // The property is always declared as a List whose items are of type itemValueType. Only the
                 // item type varies.
-                DriverEntityTypeDefinition propType = new DriverEntityTypeDefinition(DriverEntityValueType.List, vt, propertyTypeRef);
+                DriverEntityTypeDefinition propType = new DriverEntityTypeDefinition(DriverEntityValueType.List, itemValueType, propertyTypeRef);
 
-                DriverEntityPropertyDefinition definition = new DriverEntityPropertyDefinition(name2, null, propType);
+                DriverEntityPropertyDefinition definition = new DriverEntityPropertyDefinition(localizedName, null, propType);
                 // No metadata is passed. Reads by the framework go through getValue, which
                 // snapshots the list on each call.
                 _prop = new DelegatePropertyInstance(definition, null, getValue);
@@ -365,12 +365,12 @@ namespace SOLNOTEC.SDK
         /// <returns>The value wrapped as a <see cref="DriverEntityValue"/>.</returns>
         private DriverEntityValue ValueToNotify()
         {
-            List<T> _newValue;
+            List<T> snapshot;
             lock (syncProp)
-                _newValue = new List<T>(value); // make a copy
+                snapshot = new List<T>(value); // make a copy
 
             // Conversion uses the owner's type lookup. Owner may be null if linking never set it.
-            return SOLNOTECEntityConvert.toValue(_newValue, SOLNOTECEntityConvert.lookupFor(Owner));
+            return SOLNOTECEntityConvert.toValue(snapshot, SOLNOTECEntityConvert.lookupFor(Owner));
         }
 
         /// <summary>

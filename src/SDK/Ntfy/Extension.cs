@@ -165,12 +165,12 @@ namespace SOLNOTEC.SDK.Ntfy
         /// <summary>
         /// Only enqueues; the actual publish runs on the queue thread in the string[] overload.
         /// </summary>
-        void onButton(int b)
+        void onButton(int button)
         {
-            onConsole?.Invoke(string.Format(str.ge(-111144079), str.ge(-111143251), b));
-            if (!queue.TryEnqueue(btnList.getValues(b)))
+            onConsole?.Invoke(string.Format(str.ge(-111144079), str.ge(-111143251), button));
+            if (!queue.TryEnqueue(btnList.getValues(button)))
             {
-                onConsole?.Invoke(string.Format(str.ge(-111144085), str.ge(-111143251), b));
+                onConsole?.Invoke(string.Format(str.ge(-111144085), str.ge(-111143251), button));
             };
         }
 
@@ -178,9 +178,9 @@ namespace SOLNOTEC.SDK.Ntfy
         /// Runs on the queue thread. Links lazily if the connection was lost, and drops the press
         /// when relinking fails.
         /// </summary>
-        void onButton(string[] b)
+        void onButton(string[] values)
         {
-            onConsole?.Invoke(str.ge(-111144265) + string.Join(str.ge(-111092530), b));
+            onConsole?.Invoke(str.ge(-111144265) + string.Join(str.ge(-111092530), values));
 
             if (!ntfy.isLinked && !ntfy.Link(endpoint, accessToken))
             {
@@ -188,20 +188,20 @@ namespace SOLNOTEC.SDK.Ntfy
                 return;
             }
 
-            string message = btnValue(b, 0);
-            string title = btnValue(b, 2);
-            string body = btnValue(b, 3);
+            string message = btnValue(values, 0);
+            string title = btnValue(values, 2);
+            string body = btnValue(values, 3);
             // A local topic overrides this.topic only when non-blank; otherwise the configured
             // topic is used.
-            string topic = btnValue(b, 6);
+            string topic = btnValue(values, 6);
 
             NtfyResponse response = ntfy.Publish(new NtfyMessage
             {
                 topic = topic.Length > 0 ? topic : this.topic,
                 title = title.Length > 0 ? title : null,
                 message = body.Length > 0 ? body : message,
-                priority = SOLNOTECNtfy.ParsePriority(btnValue(b, 4)),
-                tags = SOLNOTECNtfy.SplitTags(btnValue(b, 5)),
+                priority = SOLNOTECNtfy.ParsePriority(btnValue(values, 4)),
+                tags = SOLNOTECNtfy.SplitTags(btnValue(values, 5)),
             });
 
             onConsole?.Invoke(str.ge(-111144265) + message + str.ge(-111088712) + (response != null
@@ -213,7 +213,7 @@ namespace SOLNOTEC.SDK.Ntfy
         /// Missing or null entries read as an empty string, so short value arrays from older
         /// configurations are tolerated.
         /// </summary>
-        static string btnValue(string[] b, int i) => i < b.Length ? (b[i] ?? string.Empty).Trim() : string.Empty;
+        static string btnValue(string[] values, int i) => i < values.Length ? (values[i] ?? string.Empty).Trim() : string.Empty;
 
         protected override Crestron.DeviceDrivers.SDK.EntityModel.ConfigurationItemErrors ApplyConfigurationItems(Crestron.DeviceDrivers.SDK.EntityModel.DataDrivenConfigurationController.ApplyConfigurationAction action, string stepId, IDictionary<string, Crestron.DeviceDrivers.EntityModel.Data.DriverEntityValue?> values)
         {
