@@ -453,10 +453,10 @@ namespace SOLNOTEC.BaseClass
             light.onConsole?.Invoke(light.Name + af.ge(-111088391));
             double hue;
             double max;
-            double red = (double)light.R / 255.0;
-            double green = (double)light.G / 255.0;
+            double red = light.R / 255.0;
+            double green = light.G / 255.0;
             double delta;
-            double blue = (double)light.B / 255.0;
+            double blue = light.B / 255.0;
             max = Math.Max(red, Math.Max(green, blue));
             double min = Math.Min(red, Math.Min(green, blue));
             delta = max - min;

@@ -60,18 +60,18 @@ namespace SOLNOTEC.SDK.Device
 		{
 			return this.device;
 		}
-		internal void setDevice(SOLNOTECLightDevice b)
+		internal void setDevice(SOLNOTECLightDevice value)
 		{
-			this.device = b;
+			this.device = value;
 		}
 		private ICPLLCOwner owner;
 		internal ICPLLCOwner getOwner()
 		{
 			return this.owner;
 		}
-		internal void setOwner(ICPLLCOwner b)
+		internal void setOwner(ICPLLCOwner value)
 		{
-			this.owner = b;
+			this.owner = value;
 		}
 		/// <summary>
 		/// Owner settings are marked as having no UI whenever settings exist.
@@ -90,9 +90,9 @@ namespace SOLNOTEC.SDK.Device
 		{
 			return this.rampTimer;
 		}
-		private void setRampTimer(SOLNOTECTimer b)
+		private void setRampTimer(SOLNOTECTimer value)
 		{
-			this.rampTimer = b;
+			this.rampTimer = value;
 		}
 		/// <summary>
 		/// Registers the properties and actions for the device's capabilities, announces the
@@ -154,7 +154,7 @@ namespace SOLNOTEC.SDK.Device
 					this.createSetStateAction();
 					this.createTuningModeAction();
 				}
-				((BaseDriverEntity)this.getOwner().Entity).RaiseDefinitionChangedEvent();
+				this.getOwner().Entity.RaiseDefinitionChangedEvent();
 				this.Update();
 				this.getOwner().startPolling();
 			}
@@ -199,18 +199,14 @@ namespace SOLNOTEC.SDK.Device
 		/// </summary>
 		private void startTransition(string key, double target, long? transitionTime, double? current)
 		{
-			Action<string> action = this.onConsole;
-			if (action != null)
+			this.onConsole?.Invoke(string.Format(""/*Obfuscated string*/, new object[]
 			{
-				action(string.Format(""/*Obfuscated string*/, new object[]
-				{
-					""/*Obfuscated string*/,
-					this.getDevice().Name,
-					key,
-					target,
-					SOLNOTECAction.getLongDisplay(transitionTime)
-				}));
-			}
+				""/*Obfuscated string*/,
+				this.getDevice().Name,
+				key,
+				target,
+				SOLNOTECAction.getLongDisplay(transitionTime)
+			}));
 			if (!this.getOwner().Properties.ContainsKey(key))
 			{
 				return;
@@ -241,41 +237,37 @@ namespace SOLNOTEC.SDK.Device
 							this.transitionTimers.Remove(key);
 						}
 					}
-				}, (double)transitionTime.Value, false, true);
+				}, transitionTime.Value, false, true);
 			}
 		}
 		/// <summary>
 		/// Disposes and removes the timer for the key under the lock, then clears the published
 		/// transition. The property lookup is not guarded, so the key must have been registered.
 		/// </summary>
-		private void clearTransition(string b)
+		private void clearTransition(string key)
 		{
-			Action<string> action = this.onConsole;
-			if (action != null)
-			{
-				action(""/*Obfuscated string*/ + this.getDevice().Name + ""/*Obfuscated string*/ + b);
-			}
-			SOLNOTECProperty<LevelTransition> cpllcproperty;
+			this.onConsole?.Invoke(""/*Obfuscated string*/ + this.getDevice().Name + ""/*Obfuscated string*/ + key);
+			SOLNOTECProperty<LevelTransition> transitionProperty;
 			lock (this.transitionTimers)
 			{
-				SOLNOTECTimer solnoTecTimer;
-				if (this.transitionTimers.TryGetValue(b, out solnoTecTimer))
+				SOLNOTECTimer timer;
+				if (this.transitionTimers.TryGetValue(key, out timer))
 				{
-					solnoTecTimer.Dispose();
-					this.transitionTimers.Remove(b);
+					timer.Dispose();
+					this.transitionTimers.Remove(key);
 				}
 			}
-			cpllcproperty = (SOLNOTECProperty<LevelTransition>)this.getOwner().Properties[b];
+			transitionProperty = (SOLNOTECProperty<LevelTransition>)this.getOwner().Properties[key];
 			// Writing null only when something is set avoids a needless property-change
 			// notification.
-			if (cpllcproperty.Value != null)
+			if (transitionProperty.Value != null)
 			{
-				cpllcproperty.Value = null;
+				transitionProperty.Value = null;
 			}
 		}
-		private static DriverEntityValueRelativeRange getRelativeRange(SOLNOTECScale b)
+		private static DriverEntityValueRelativeRange getRelativeRange(SOLNOTECScale scale)
 		{
-			double span = b.deviceMax - b.deviceMin;
+			double span = scale.deviceMax - scale.deviceMin;
 			// Relative step for hue or saturation is one device unit as a fraction of the scale's
 			// span; a scale spanning 0 to 254 gives 1/254, about 0.0039. A zero or negative span
 			// falls back to 0.01 so the step is never infinite or negative.
@@ -293,19 +285,15 @@ namespace SOLNOTEC.SDK.Device
 				{
 					return;
 				}
-				Action<string> action = this.onConsole;
-				if (action != null)
+				this.onConsole?.Invoke(string.Format(""/*Obfuscated string*/, new object[]
 				{
-					action(string.Format(""/*Obfuscated string*/, new object[]
-					{
-						""/*Obfuscated string*/,
-						this.getDevice().Name,
-						this.getOwner().isTesting,
-						this.getDevice().Model,
-						this.getDevice().ID,
-						this.getOwner()
-					}));
-				}
+					""/*Obfuscated string*/,
+					this.getDevice().Name,
+					this.getOwner().isTesting,
+					this.getDevice().Model,
+					this.getDevice().ID,
+					this.getOwner()
+				}));
 				this.getOwner().beginExtension(false, false);
 				this.getOwner().ConfigurationFields.addStep(""/*Obfuscated string*/);
 				this.getOwner().ConfigurationFields.addPolling(this.getDevice());
@@ -313,11 +301,7 @@ namespace SOLNOTEC.SDK.Device
 			}
 			catch (Exception ex)
 			{
-				Action<string, Exception> action2 = this.onException;
-				if (action2 != null)
-				{
-					action2(""/*Obfuscated string*/ + this.getDevice().Name + ""/*Obfuscated string*/, ex);
-				}
+				this.onException?.Invoke(""/*Obfuscated string*/ + this.getDevice().Name + ""/*Obfuscated string*/, ex);
 			}
 		}
 		public void establishActions()
@@ -325,11 +309,7 @@ namespace SOLNOTEC.SDK.Device
 		}
 		public void establishEvents()
 		{
-			Action<string> action = this.onConsole;
-			if (action != null)
-			{
-				action(string.Format(""/*Obfuscated string*/, ""/*Obfuscated string*/, this.getDevice().Name, this.getOwner()));
-			}
+			this.onConsole?.Invoke(string.Format(""/*Obfuscated string*/, ""/*Obfuscated string*/, this.getDevice().Name, this.getOwner()));
 		}
 		public void handleInitialization()
 		{
@@ -340,30 +320,18 @@ namespace SOLNOTEC.SDK.Device
 			}
 			catch (Exception ex)
 			{
-				Action<string, Exception> action = this.onException;
-				if (action != null)
-				{
-					action(""/*Obfuscated string*/ + this.getDevice().Name + ""/*Obfuscated string*/, ex);
-				}
+				this.onException?.Invoke(""/*Obfuscated string*/ + this.getDevice().Name + ""/*Obfuscated string*/, ex);
 			}
 		}
 		public void update()
 		{
 			try
 			{
-				Action<string> action = this.onConsole;
-				if (action != null)
-				{
-					action(string.Format(""/*Obfuscated string*/, ""/*Obfuscated string*/, this.getDevice().Name, this.getDevice().isOn));
-				}
+				this.onConsole?.Invoke(string.Format(""/*Obfuscated string*/, ""/*Obfuscated string*/, this.getDevice().Name, this.getDevice().isOn));
 			}
 			catch (Exception ex)
 			{
-				Action<string, Exception> action2 = this.onException;
-				if (action2 != null)
-				{
-					action2(""/*Obfuscated string*/ + this.getDevice().Name + ""/*Obfuscated string*/, ex);
-				}
+				this.onException?.Invoke(""/*Obfuscated string*/ + this.getDevice().Name + ""/*Obfuscated string*/, ex);
 			}
 		}
 		/// <summary>
@@ -373,21 +341,17 @@ namespace SOLNOTEC.SDK.Device
 		/// </summary>
 		public void Update()
 		{
-			Action<string> action = this.onConsole;
-			if (action != null)
+			this.onConsole?.Invoke(string.Format(""/*Obfuscated string*/, new object[]
 			{
-				action(string.Format(""/*Obfuscated string*/, new object[]
-				{
-					""/*Obfuscated string*/,
-					this.getDevice().Name,
-					this.getDevice().LightCategory,
-					this.getDevice().I,
-					this.getOwner().isLicensed,
-					this.getDevice().isOn,
-					this.getDevice().Mode,
-					this.getDevice().isAvailable
-				}));
-			}
+				""/*Obfuscated string*/,
+				this.getDevice().Name,
+				this.getDevice().LightCategory,
+				this.getDevice().I,
+				this.getOwner().isLicensed,
+				this.getDevice().isOn,
+				this.getDevice().Mode,
+				this.getDevice().isAvailable
+			}));
 			if (!this.getOwner().isLicensed)
 			{
 				return;
@@ -396,7 +360,7 @@ namespace SOLNOTEC.SDK.Device
 			{
 				// Batching raises a single change notification for the whole set of writes instead
 				// of one per property.
-				using (((BaseDriverEntity)this.getOwner().Entity).PropertyChangeTracker.StartBatchedUpdate(false))
+				using (this.getOwner().Entity.PropertyChangeTracker.StartBatchedUpdate(false))
 				{
 					((SOLNOTECProperty<bool>)this.getOwner().Properties[""/*Obfuscated string*/]).Value = this.getDevice().isAvailable;
 					if (this.getDevice().isAvailable)
@@ -445,11 +409,7 @@ namespace SOLNOTEC.SDK.Device
 			}
 			catch (Exception ex)
 			{
-				Action<string, Exception> action2 = this.onException;
-				if (action2 != null)
-				{
-					action2(""/*Obfuscated string*/ + this.getDevice().Name + ""/*Obfuscated string*/, ex);
-				}
+				this.onException?.Invoke(""/*Obfuscated string*/ + this.getDevice().Name + ""/*Obfuscated string*/, ex);
 			}
 		}
 		private void createSetStateAction()
@@ -488,13 +448,13 @@ namespace SOLNOTEC.SDK.Device
 		/// Caches the flag on the device before sending it, then echoes the device's value back to
 		/// the property.
 		/// </summary>
-		private void setWarmDim(bool b)
+		private void setWarmDim(bool on)
 		{
 			onConsole?.Invoke(string.Format(""/*Obfuscated string*/, new object[]
 			{
 				""/*Obfuscated string*/,
 				this.getDevice().Name,
-				b,
+				on,
 				this.getOwner().isLicensed
 			}));
 			if (!this.getOwner().isLicensed)
@@ -505,8 +465,8 @@ namespace SOLNOTEC.SDK.Device
 			{
 				return;
 			}
-			this.getDevice().warmDim = b;
-			this.getDevice().setWarmDim(b);
+			this.getDevice().warmDim = on;
+			this.getDevice().setWarmDim(on);
 			((SOLNOTECProperty<bool>)this.getOwner().Properties[""/*Obfuscated string*/]).Value = this.getDevice().warmDim;
 		}
 		private void createColor()
@@ -606,9 +566,9 @@ namespace SOLNOTEC.SDK.Device
 		{
 			return this.lastIntensity;
 		}
-		private void setLastIntensity(double b)
+		private void setLastIntensity(double value)
 		{
-			this.lastIntensity = b;
+			this.lastIntensity = value;
 		}
 		private void createIntensity()
 		{
@@ -633,21 +593,17 @@ namespace SOLNOTEC.SDK.Device
 			this.getOwner().Actions[""/*Obfuscated string*/].Create(false, false);
 			this.getOwner().Actions[""/*Obfuscated string*/].onExecuted += this.onIntensityLower;
 		}
-		private void rampIntensity(string b, bool up)
+		private void rampIntensity(string command, bool up)
 		{
-			Action<string> action = this.onConsole;
-			if (action != null)
+			this.onConsole?.Invoke(string.Format(""/*Obfuscated string*/, new object[]
 			{
-				action(string.Format(""/*Obfuscated string*/, new object[]
-				{
-					""/*Obfuscated string*/,
-					this.getDevice().Name,
-					b,
-					up,
-					this.getDevice().isOn,
-					this.getLastIntensity()
-				}));
-			}
+				""/*Obfuscated string*/,
+				this.getDevice().Name,
+				command,
+				up,
+				this.getDevice().isOn,
+				this.getLastIntensity()
+			}));
 			if (!this.getOwner().isLicensed)
 			{
 				return;
@@ -655,29 +611,27 @@ namespace SOLNOTEC.SDK.Device
 			// An off light counts as level 0.0 whatever level was last reported, so a raise from
 			// off starts at the bottom rather than jumping back to the old level.
 			double current = this.getDevice().isOn ? this.getLastIntensity() : 0.0;
-			if (b == ""/*Obfuscated string*/)
+			if (command == ""/*Obfuscated string*/)
 			{
 				if (up)
 				{
 					// A single step raise adds 0.01 and is clamped to 1.0; a lower subtracts 0.01
 					// and is clamped to 0.0, and is skipped entirely while the light is off.
-					double val = Math.Min(1.0, current + 0.01);
-					this.setIntensity(val, null);
+					this.setIntensity(Math.Min(1.0, current + 0.01), null);
 					return;
 				}
 				if (!this.getDevice().isOn)
 				{
 					return;
 				}
-				double val2 = Math.Max(0.0, current - 0.01);
-				this.setIntensity(val2, null);
+				this.setIntensity(Math.Max(0.0, current - 0.01), null);
 				return;
 			}
 			else
 			{
-				if (!(b == ""/*Obfuscated string*/))
+				if (!(command == ""/*Obfuscated string*/))
 				{
-					if (b == ""/*Obfuscated string*/)
+					if (command == ""/*Obfuscated string*/)
 					{
 						// Devices with their own ramp are told to stop; otherwise the software
 						// ramp timer is disposed, and a missing timer is a no-op.
@@ -686,12 +640,12 @@ namespace SOLNOTEC.SDK.Device
 							this.getDevice().setIntStop();
 							return;
 						}
-						SOLNOTECTimer cpllctimer = this.getRampTimer();
-						if (cpllctimer == null)
+						SOLNOTECTimer timer = this.getRampTimer();
+						if (timer == null)
 						{
 							return;
 						}
-						cpllctimer.Dispose();
+						timer.Dispose();
 					}
 					return;
 				}
@@ -714,10 +668,10 @@ namespace SOLNOTEC.SDK.Device
 					// The software ramp ticks every 250 ms, and any earlier ramp timer is disposed
 					// first so only one ramp runs at a time.
 					double rampInterval = 250.0;
-					SOLNOTECTimer cpllctimer2 = this.getRampTimer();
-					if (cpllctimer2 != null)
+					SOLNOTECTimer timer = this.getRampTimer();
+					if (timer != null)
 					{
-						cpllctimer2.Dispose();
+						timer.Dispose();
 					}
 					// A ramp up on an off light first turns it on at 0.01 so the following ticks
 					// have a lit level to build on.
@@ -790,7 +744,7 @@ namespace SOLNOTEC.SDK.Device
 			this.setLastIntensity(this.getDevice().I);
 			this.onIntensityChanged?.Invoke(this.getDevice().I);
 		}
-		private void setIntensity(double b, long? g)
+		private void setIntensity(double level, long? transition)
 		{
 			try
 			{
@@ -799,23 +753,19 @@ namespace SOLNOTEC.SDK.Device
 					""/*Obfuscated string*/,
 					this.getDevice().Name,
 					""/*Obfuscated string*/,
-					SOLNOTECAction.getDoubleDisplay(new double?(b)),
-					SOLNOTECAction.getLongDisplay(g),
+					SOLNOTECAction.getDoubleDisplay(new double?(level)),
+					SOLNOTECAction.getLongDisplay(transition),
 					this.getOwner().isLicensed
 				}));
-				this.startTransition(""/*Obfuscated string*/, b, g, new double?(this.getLastIntensity()));
-				this.getDevice().I = b;
-				this.getDevice().TT = g.GetValueOrDefault();
+				this.startTransition(""/*Obfuscated string*/, level, transition, new double?(this.getLastIntensity()));
+				this.getDevice().I = level;
+				this.getDevice().TT = transition.GetValueOrDefault();
 				this.getDevice().setI();
 				this.updateIntensity();
 			}
 			catch (Exception ex)
 			{
-				Action<string, Exception> action = this.onException;
-				if (action != null)
-				{
-					action(""/*Obfuscated string*/, ex);
-				}
+				this.onException?.Invoke(""/*Obfuscated string*/, ex);
 			}
 		}
 		private void createPower()
@@ -830,7 +780,7 @@ namespace SOLNOTEC.SDK.Device
 		/// always switches with zero transition time, and intensity is refreshed only on dimmable
 		/// lights.
 		/// </summary>
-		private void setPower(bool b)
+		private void setPower(bool on)
 		{
 			try
 			{
@@ -840,7 +790,7 @@ namespace SOLNOTEC.SDK.Device
 					this.getDevice().Name,
 					""/*Obfuscated string*/,
 					this.getDevice().isOn,
-					b,
+					on,
 					this.getOwner().isLicensed
 				}));
 				if (!((SOLNOTECProperty<bool>)this.getOwner().Properties[""/*Obfuscated string*/]).Value)
@@ -851,11 +801,11 @@ namespace SOLNOTEC.SDK.Device
 				{
 					return;
 				}
-				((SOLNOTECProperty<bool>)this.getOwner().Properties[""/*Obfuscated string*/]).Value = b;
+				((SOLNOTECProperty<bool>)this.getOwner().Properties[""/*Obfuscated string*/]).Value = on;
 				// Clears any transition time a previous level command left behind, so on and off
 				// take effect at once.
 				this.getDevice().TT = 0L;
-				if (b)
+				if (on)
 				{
 					this.getDevice().setOn();
 				}
@@ -867,19 +817,11 @@ namespace SOLNOTEC.SDK.Device
 				{
 					this.updateIntensity();
 				}
-				Action<bool> action = this.onStateChanged;
-				if (action != null)
-				{
-					action(b);
-				}
+				this.onStateChanged?.Invoke(on);
 			}
 			catch (Exception ex)
 			{
-				Action<string, Exception> action2 = this.onException;
-				if (action2 != null)
-				{
-					action2(""/*Obfuscated string*/ + this.getDevice().Name + ""/*Obfuscated string*/, ex);
-				}
+				this.onException?.Invoke(""/*Obfuscated string*/ + this.getDevice().Name + ""/*Obfuscated string*/, ex);
 			}
 		}
 		private DriverEntityValueRange cctRange;
@@ -887,81 +829,81 @@ namespace SOLNOTEC.SDK.Device
 		{
 			return this.cctRange;
 		}
-		private void setCctRange(DriverEntityValueRange b)
+		private void setCctRange(DriverEntityValueRange value)
 		{
-			this.cctRange = b;
+			this.cctRange = value;
 		}
 		private long lastTemperature;
 		private long getLastTemperature()
 		{
 			return this.lastTemperature;
 		}
-		private void setLastTemperature(long b)
+		private void setLastTemperature(long value)
 		{
-			this.lastTemperature = b;
+			this.lastTemperature = value;
 		}
 		private string cctRangeKey;
 		private string getCctRangeKey()
 		{
 			return this.cctRangeKey;
 		}
-		private void setCctRangeKey(string b)
+		private void setCctRangeKey(string value)
 		{
-			this.cctRangeKey = b;
+			this.cctRangeKey = value;
 		}
 		private string cctPropertyKey;
 		private string getCctPropertyKey()
 		{
 			return this.cctPropertyKey;
 		}
-		private void setCctPropertyKey(string b)
+		private void setCctPropertyKey(string value)
 		{
-			this.cctPropertyKey = b;
+			this.cctPropertyKey = value;
 		}
 		private string cctSetActionKey;
 		private string getCctSetActionKey()
 		{
 			return this.cctSetActionKey;
 		}
-		private void setCctSetActionKey(string b)
+		private void setCctSetActionKey(string value)
 		{
-			this.cctSetActionKey = b;
+			this.cctSetActionKey = value;
 		}
 		private string cctRaiseActionKey;
 		private string getCctRaiseActionKey()
 		{
 			return this.cctRaiseActionKey;
 		}
-		private void setCctRaiseActionKey(string b)
+		private void setCctRaiseActionKey(string value)
 		{
-			this.cctRaiseActionKey = b;
+			this.cctRaiseActionKey = value;
 		}
 		private string cctLowerActionKey;
 		private string getCctLowerActionKey()
 		{
 			return this.cctLowerActionKey;
 		}
-		private void setCctLowerActionKey(string b)
+		private void setCctLowerActionKey(string value)
 		{
-			this.cctLowerActionKey = b;
+			this.cctLowerActionKey = value;
 		}
 		private string cctTransitionKey;
 		private string getCctTransitionKey()
 		{
 			return this.cctTransitionKey;
 		}
-		private void setCctTransitionKey(string b)
+		private void setCctTransitionKey(string value)
 		{
-			this.cctTransitionKey = b;
+			this.cctTransitionKey = value;
 		}
 		private string cctParameterKey;
 		private string getCctParameterKey()
 		{
 			return this.cctParameterKey;
 		}
-		private void setCctParameterKey(string b)
+		private void setCctParameterKey(string value)
 		{
-			this.cctParameterKey = b;
+			this.cctParameterKey = value;
 		}
 		/// <summary>
 		/// Colour lights and white-only lights use different keys for the temperature range,
@@ -971,17 +913,17 @@ namespace SOLNOTEC.SDK.Device
 		private void createTemperature()
 		{
 			onConsole?.Invoke(string.Format(""/*Obfuscated string*/, ""/*Obfuscated string*/, this.getDevice().Name, this.getDevice().isColor));
-			bool flag = this.getDevice().isColor;
-			this.setCctRangeKey(flag ? ""/*Obfuscated string*/ : ""/*Obfuscated string*/);
-			this.setCctPropertyKey(flag ? ""/*Obfuscated string*/ : ""/*Obfuscated string*/);
-			this.setCctSetActionKey(flag ? ""/*Obfuscated string*/ : ""/*Obfuscated string*/);
-			this.setCctRaiseActionKey(flag ? ""/*Obfuscated string*/ : ""/*Obfuscated string*/);
-			this.setCctLowerActionKey(flag ? ""/*Obfuscated string*/ : ""/*Obfuscated string*/);
-			this.setCctTransitionKey(flag ? ""/*Obfuscated string*/ : ""/*Obfuscated string*/);
-			this.setCctParameterKey(flag ? ""/*Obfuscated string*/ : ""/*Obfuscated string*/);
+			bool isColor = this.getDevice().isColor;
+			this.setCctRangeKey(isColor ? ""/*Obfuscated string*/ : ""/*Obfuscated string*/);
+			this.setCctPropertyKey(isColor ? ""/*Obfuscated string*/ : ""/*Obfuscated string*/);
+			this.setCctSetActionKey(isColor ? ""/*Obfuscated string*/ : ""/*Obfuscated string*/);
+			this.setCctRaiseActionKey(isColor ? ""/*Obfuscated string*/ : ""/*Obfuscated string*/);
+			this.setCctLowerActionKey(isColor ? ""/*Obfuscated string*/ : ""/*Obfuscated string*/);
+			this.setCctTransitionKey(isColor ? ""/*Obfuscated string*/ : ""/*Obfuscated string*/);
+			this.setCctParameterKey(isColor ? ""/*Obfuscated string*/ : ""/*Obfuscated string*/);
 			// The range comes from the device's CCT limits with a fixed step of 100, which
 			// rampTemperature uses as its step size.
-			this.setCctRange(new DriverEntityValueRange(new double?((double)this.getDevice().cct.min), new double?((double)this.getDevice().cct.max), new double?(100.0)));
+			this.setCctRange(new DriverEntityValueRange(new double?(this.getDevice().cct.min), new double?(this.getDevice().cct.max), new double?(100.0)));
 			this.getOwner().Properties[this.getCctRangeKey()] = new SOLNOTECProperty<DriverEntityValueRange>(this.getOwner(), this.getCctRangeKey(), null, null, ""/*Obfuscated string*/, null, hasLogicFeedback: false, hasUi: true)
 			{
 				Value = this.getCctRange()
@@ -1002,60 +944,56 @@ namespace SOLNOTEC.SDK.Device
 			this.getOwner().Actions[this.getCctLowerActionKey()].Create(false, false);
 			this.getOwner().Actions[this.getCctLowerActionKey()].onExecuted += this.onTemperatureLower;
 		}
-		private void rampTemperature(string b, bool up)
+		private void rampTemperature(string command, bool up)
 		{
-			Action<string> action = this.onConsole;
-			if (action != null)
+			this.onConsole?.Invoke(string.Format(""/*Obfuscated string*/, new object[]
 			{
-				action(string.Format(""/*Obfuscated string*/, new object[]
-				{
-					""/*Obfuscated string*/,
-					this.getDevice().Name,
-					b,
-					up,
-					this.getDevice().isOn
-				}));
-			}
+				""/*Obfuscated string*/,
+				this.getDevice().Name,
+				command,
+				up,
+				this.getDevice().isOn
+			}));
 			if (!this.getOwner().isLicensed)
 			{
 				return;
 			}
 			// Temperature step and ramp commands are ignored while the light is off, except for
 			// the stop command, which still goes through.
-			if (!this.getDevice().isOn && b != ""/*Obfuscated string*/)
+			if (!this.getDevice().isOn && command != ""/*Obfuscated string*/)
 			{
 				return;
 			}
 			long diff = up ? ((long)this.getCctRange().StepSize.Value) : (-(long)this.getCctRange().StepSize.Value);
-			if (b == ""/*Obfuscated string*/)
+			if (command == ""/*Obfuscated string*/)
 			{
 				// Step moves the last reported temperature by one StepSize (100 as set in
 				// createTemperature), clamped to the range; for a 2700 to 6500 range, 6450 plus
 				// 100 gives 6500. Nothing is sent when clamping leaves the value unchanged.
-				long val = (long)Math.Max(this.getCctRange().Minimum ?? ((double)this.getDevice().cct.min), Math.Min(this.getCctRange().Maximum ?? ((double)this.getDevice().cct.max), (double)(this.getLastTemperature() + diff)));
-				if (val != this.getLastTemperature())
+				long target = (long)Math.Max(this.getCctRange().Minimum ?? this.getDevice().cct.min, Math.Min(this.getCctRange().Maximum ?? this.getDevice().cct.max, this.getLastTemperature() + diff));
+				if (target != this.getLastTemperature())
 				{
-					this.setTemperature(val, null);
+					this.setTemperature(target, null);
 					return;
 				}
 			}
 			else
 			{
-				if (!(b == ""/*Obfuscated string*/))
+				if (!(command == ""/*Obfuscated string*/))
 				{
-					if (b == ""/*Obfuscated string*/)
+					if (command == ""/*Obfuscated string*/)
 					{
 						if (this.getDevice().hasCCTRamp)
 						{
 							this.getDevice().setCCTStop();
 							return;
 						}
-						SOLNOTECTimer cpllctimer = this.getRampTimer();
-						if (cpllctimer == null)
+						SOLNOTECTimer timer = this.getRampTimer();
+						if (timer == null)
 						{
 							return;
 						}
-						cpllctimer.Dispose();
+						timer.Dispose();
 					}
 					return;
 				}
@@ -1072,10 +1010,10 @@ namespace SOLNOTEC.SDK.Device
 				else
 				{
 					double rampInterval = 250.0;
-					SOLNOTECTimer cpllctimer2 = this.getRampTimer();
-					if (cpllctimer2 != null)
+					SOLNOTECTimer timer = this.getRampTimer();
+					if (timer != null)
 					{
-						cpllctimer2.Dispose();
+						timer.Dispose();
 					}
 					this.setRampTimer(new SOLNOTECTimer(rampInterval, true, true));
 					this.getRampTimer().onTimedout += delegate()
@@ -1083,13 +1021,13 @@ namespace SOLNOTEC.SDK.Device
 						// Each tick recomputes from the last reported temperature, so it advances
 						// only as updateTemperature records new values; the timer disposes itself
 						// once the clamp stops any change.
-						long val2 = (long)Math.Max(this.getCctRange().Minimum ?? ((double)this.getDevice().cct.min), Math.Min(this.getCctRange().Maximum ?? ((double)this.getDevice().cct.max), (double)(this.getLastTemperature() + diff)));
-						if (val2 == this.getLastTemperature())
+						long target = (long)Math.Max(this.getCctRange().Minimum ?? this.getDevice().cct.min, Math.Min(this.getCctRange().Maximum ?? this.getDevice().cct.max, this.getLastTemperature() + diff));
+						if (target == this.getLastTemperature())
 						{
 							this.getRampTimer().Dispose();
 							return;
 						}
-						this.getDevice().T = (int)val2;
+						this.getDevice().T = (int)target;
 						if (this.getDevice().isOn)
 						{
 							this.getDevice().setOn();
@@ -1102,7 +1040,7 @@ namespace SOLNOTEC.SDK.Device
 						// setTemperature runs after T and the feedback are already updated, so it
 						// also starts a transition from the new value and sends the level to the
 						// device.
-						this.setTemperature(val2, null);
+						this.setTemperature(target, null);
 					};
 					return;
 				}
@@ -1128,10 +1066,10 @@ namespace SOLNOTEC.SDK.Device
 			{
 				((SOLNOTECProperty<long>)this.getOwner().Properties[this.getCctPropertyKey()]).Value = this.getDevice().T;
 			}
-			this.setLastTemperature((long)this.getDevice().T);
+			this.setLastTemperature(this.getDevice().T);
 			((SOLNOTECProperty<LightTunableTuningMode>)this.getOwner().Properties[""/*Obfuscated string*/]).Value = LightTunableTuningMode.White;
 		}
-		private void setTemperature(long b, long? g)
+		private void setTemperature(long temperature, long? transition)
 		{
 			try
 			{
@@ -1140,46 +1078,38 @@ namespace SOLNOTEC.SDK.Device
 					""/*Obfuscated string*/,
 					this.getDevice().Name,
 					this.getCctPropertyKey(),
-					b,
-					SOLNOTECAction.getLongDisplay(g),
+					temperature,
+					SOLNOTECAction.getLongDisplay(transition),
 					this.getOwner().isLicensed
 				}));
 				// Here feedback is refreshed before the device command, while setIntensity sends
 				// first and then refreshes.
-				this.startTransition(this.getCctTransitionKey(), (double)b, g, new double?((double)this.getLastTemperature()));
-				this.getDevice().T = (int)b;
-				this.getDevice().TT = g.GetValueOrDefault();
+				this.startTransition(this.getCctTransitionKey(), temperature, transition, new double?(this.getLastTemperature()));
+				this.getDevice().T = (int)temperature;
+				this.getDevice().TT = transition.GetValueOrDefault();
 				this.updateTemperature();
 				this.getDevice().setT();
 			}
 			catch (Exception ex)
 			{
-				Action<string, Exception> action = this.onException;
-				if (action != null)
-				{
-					action(""/*Obfuscated string*/ + this.getDevice().Name + ""/*Obfuscated string*/, ex);
-				}
+				this.onException?.Invoke(""/*Obfuscated string*/ + this.getDevice().Name + ""/*Obfuscated string*/, ex);
 			}
 		}
-		private void onSetState(string b, IDictionary<string, DriverEntityValue> g)
+		private void onSetState(string name, IDictionary<string, DriverEntityValue> values)
 		{
 			try
 			{
-				double? hue = SOLNOTECAction.getDoubleNull(g, ""/*Obfuscated string*/);
-				double? saturation = SOLNOTECAction.getDoubleNull(g, ""/*Obfuscated string*/);
-				double? intensity = SOLNOTECAction.getDoubleNull(g, ""/*Obfuscated string*/);
+				double? hue = SOLNOTECAction.getDoubleNull(values, ""/*Obfuscated string*/);
+				double? saturation = SOLNOTECAction.getDoubleNull(values, ""/*Obfuscated string*/);
+				double? intensity = SOLNOTECAction.getDoubleNull(values, ""/*Obfuscated string*/);
 				// The temperature parameter key changes with colour capability, and it is read
 				// only on CCT devices, so stray temperature values on other lights are ignored.
-				long? temperature = this.getDevice().isCCT ? SOLNOTECAction.getLongNull(g, this.getCctParameterKey()) : null;
-				long? transition = SOLNOTECAction.getLongNull(g, ""/*Obfuscated string*/);
+				long? temperature = this.getDevice().isCCT ? SOLNOTECAction.getLongNull(values, this.getCctParameterKey()) : null;
+				long? transition = SOLNOTECAction.getLongNull(values, ""/*Obfuscated string*/);
 				if (this.getOwner().isTesting)
 				{
-					string text = ""/*Obfuscated string*/ + SOLNOTECAction.getDoubleDisplay(hue) + ""/*Obfuscated string*/ + SOLNOTECAction.getDoubleDisplay(saturation) + ""/*Obfuscated string*/ + SOLNOTECAction.getDoubleDisplay(intensity) + ""/*Obfuscated string*/ + SOLNOTECAction.getLongDisplay(temperature) + ""/*Obfuscated string*/ + SOLNOTECAction.getLongDisplay(transition) + ""/*Obfuscated string*/ + string.Format(""/*Obfuscated string*/, this.getOwner().isLicensed);
-					Action<string> action = this.onConsole;
-					if (action != null)
-					{
-						action(""/*Obfuscated string*/ + this.getDevice().Name + ""/*Obfuscated string*/ + text + ""/*Obfuscated string*/);
-					}
+					string summary = ""/*Obfuscated string*/ + SOLNOTECAction.getDoubleDisplay(hue) + ""/*Obfuscated string*/ + SOLNOTECAction.getDoubleDisplay(saturation) + ""/*Obfuscated string*/ + SOLNOTECAction.getDoubleDisplay(intensity) + ""/*Obfuscated string*/ + SOLNOTECAction.getLongDisplay(temperature) + ""/*Obfuscated string*/ + SOLNOTECAction.getLongDisplay(transition) + ""/*Obfuscated string*/ + string.Format(""/*Obfuscated string*/, this.getOwner().isLicensed);
+					this.onConsole?.Invoke(""/*Obfuscated string*/ + this.getDevice().Name + ""/*Obfuscated string*/ + summary + ""/*Obfuscated string*/);
 				}
 				if (!this.getOwner().isLicensed)
 				{
@@ -1199,11 +1129,11 @@ namespace SOLNOTEC.SDK.Device
 						return;
 					}
 				}
-				using (((BaseDriverEntity)this.getOwner().Entity).PropertyChangeTracker.StartBatchedUpdate(false))
+				using (this.getOwner().Entity.PropertyChangeTracker.StartBatchedUpdate(false))
 				{
 					// Warm-dim is applied before the level so the device takes the new mode before
 					// the new intensity arrives.
-					bool? warmDim = this.getDevice().hasWarmDim ? SOLNOTECAction.getBoolNull(g, ""/*Obfuscated string*/) : null;
+					bool? warmDim = this.getDevice().hasWarmDim ? SOLNOTECAction.getBoolNull(values, ""/*Obfuscated string*/) : null;
 					if (warmDim.HasValue)
 					{
 						this.setWarmDim(warmDim.Value);
@@ -1238,7 +1168,7 @@ namespace SOLNOTEC.SDK.Device
 					}
 					else if (temperature != null)
 					{
-						this.startTransition(this.getCctTransitionKey(), (double)temperature.Value, transition, new double?((double)this.getLastTemperature()));
+						this.startTransition(this.getCctTransitionKey(), temperature.Value, transition, new double?(this.getLastTemperature()));
 						this.getDevice().T = (int)temperature.Value;
 						this.getDevice().setTV();
 						this.updateIntensity();
@@ -1253,22 +1183,18 @@ namespace SOLNOTEC.SDK.Device
 			}
 			catch (Exception ex)
 			{
-				Action<string, Exception> action2 = this.onException;
-				if (action2 != null)
-				{
-					action2(""/*Obfuscated string*/ + this.getDevice().Name + ""/*Obfuscated string*/, ex);
-				}
+				this.onException?.Invoke(""/*Obfuscated string*/ + this.getDevice().Name + ""/*Obfuscated string*/, ex);
 			}
 		}
-		private void onWarmDimOn(string b, IDictionary<string, DriverEntityValue> g)
+		private void onWarmDimOn(string name, IDictionary<string, DriverEntityValue> values)
 		{
 			this.setWarmDim(true);
 		}
-		private void onWarmDimOff(string b, IDictionary<string, DriverEntityValue> g)
+		private void onWarmDimOff(string name, IDictionary<string, DriverEntityValue> values)
 		{
 			this.setWarmDim(false);
 		}
-		private void onSetSaturation(string b, IDictionary<string, DriverEntityValue> g)
+		private void onSetSaturation(string name, IDictionary<string, DriverEntityValue> values)
 		{
 			try
 			{
@@ -1278,21 +1204,17 @@ namespace SOLNOTEC.SDK.Device
 				}
 				// Saturation and hue are passed on without clamping; the range published in
 				// createColor only sets the step size.
-				double value = SOLNOTECAction.getDouble(g, ""/*Obfuscated string*/);
-				long? transition = SOLNOTECAction.getLongNull(g, ""/*Obfuscated string*/);
-				Action<string> action = this.onConsole;
-				if (action != null)
+				double value = SOLNOTECAction.getDouble(values, ""/*Obfuscated string*/);
+				long? transition = SOLNOTECAction.getLongNull(values, ""/*Obfuscated string*/);
+				this.onConsole?.Invoke(string.Format(""/*Obfuscated string*/, new object[]
 				{
-					action(string.Format(""/*Obfuscated string*/, new object[]
-					{
-						""/*Obfuscated string*/,
-						this.getDevice().Name,
-						""/*Obfuscated string*/,
-						SOLNOTECAction.getDoubleDisplay(new double?(value)),
-						SOLNOTECAction.getLongDisplay(transition),
-						this.getOwner().isLicensed
-					}));
-				}
+					""/*Obfuscated string*/,
+					this.getDevice().Name,
+					""/*Obfuscated string*/,
+					SOLNOTECAction.getDoubleDisplay(new double?(value)),
+					SOLNOTECAction.getLongDisplay(transition),
+					this.getOwner().isLicensed
+				}));
 				this.startTransition(""/*Obfuscated string*/, value, transition, new double?(this.getDevice().S));
 				this.getDevice().S = value;
 				this.getDevice().TT = transition.GetValueOrDefault();
@@ -1301,14 +1223,10 @@ namespace SOLNOTEC.SDK.Device
 			}
 			catch (Exception ex)
 			{
-				Action<string, Exception> action2 = this.onException;
-				if (action2 != null)
-				{
-					action2(""/*Obfuscated string*/, ex);
-				}
+				this.onException?.Invoke(""/*Obfuscated string*/, ex);
 			}
 		}
-		private void onSetHue(string b, IDictionary<string, DriverEntityValue> g)
+		private void onSetHue(string name, IDictionary<string, DriverEntityValue> values)
 		{
 			try
 			{
@@ -1316,20 +1234,16 @@ namespace SOLNOTEC.SDK.Device
 				{
 					return;
 				}
-				double value = SOLNOTECAction.getDouble(g, ""/*Obfuscated string*/);
-				long? transition = SOLNOTECAction.getLongNull(g, ""/*Obfuscated string*/);
-				Action<string> action = this.onConsole;
-				if (action != null)
+				double value = SOLNOTECAction.getDouble(values, ""/*Obfuscated string*/);
+				long? transition = SOLNOTECAction.getLongNull(values, ""/*Obfuscated string*/);
+				this.onConsole?.Invoke(string.Format(""/*Obfuscated string*/, new object[]
 				{
-					action(string.Format(""/*Obfuscated string*/, new object[]
-					{
-						this.getDevice().Name,
-						""/*Obfuscated string*/,
-						SOLNOTECAction.getDoubleDisplay(new double?(value)),
-						SOLNOTECAction.getLongDisplay(transition),
-						this.getOwner().isLicensed
-					}));
-				}
+					this.getDevice().Name,
+					""/*Obfuscated string*/,
+					SOLNOTECAction.getDoubleDisplay(new double?(value)),
+					SOLNOTECAction.getLongDisplay(transition),
+					this.getOwner().isLicensed
+				}));
 				this.startTransition(""/*Obfuscated string*/, value, transition, new double?(this.getDevice().H));
 				this.getDevice().H = value;
 				this.getDevice().TT = transition.GetValueOrDefault();
@@ -1338,40 +1252,32 @@ namespace SOLNOTEC.SDK.Device
 			}
 			catch (Exception ex)
 			{
-				Action<string, Exception> action2 = this.onException;
-				if (action2 != null)
-				{
-					action2(""/*Obfuscated string*/ + this.getDevice().Name + ""/*Obfuscated string*/, ex);
-				}
+				this.onException?.Invoke(""/*Obfuscated string*/ + this.getDevice().Name + ""/*Obfuscated string*/, ex);
 			}
 		}
-		private void onSetTuningMode(string b, IDictionary<string, DriverEntityValue> g)
+		private void onSetTuningMode(string name, IDictionary<string, DriverEntityValue> values)
 		{
 			try
 			{
-				LightTunableTuningMode type = SOLNOTECAction.getType<LightTunableTuningMode>(g, ""/*Obfuscated string*/);
-				Action<string> action = this.onConsole;
-				if (action != null)
+				LightTunableTuningMode mode = SOLNOTECAction.getType<LightTunableTuningMode>(values, ""/*Obfuscated string*/);
+				this.onConsole?.Invoke(string.Format(""/*Obfuscated string*/, new object[]
 				{
-					action(string.Format(""/*Obfuscated string*/, new object[]
-					{
-						""/*Obfuscated string*/,
-						this.getDevice().Name,
-						""/*Obfuscated string*/,
-						type,
-						this.getOwner().isLicensed
-					}));
-				}
+					""/*Obfuscated string*/,
+					this.getDevice().Name,
+					""/*Obfuscated string*/,
+					mode,
+					this.getOwner().isLicensed
+				}));
 				// A mode the device does not support is ignored, for example Color on a CCT-only
 				// light, so only modes listed by getTuningModes are ever sent.
-				if (!this.getOwner().isLicensed || !this.getTuningModes().Contains(type))
+				if (!this.getOwner().isLicensed || !this.getTuningModes().Contains(mode))
 				{
 					return;
 				}
 				// Switching mode resends the stored hue, saturation or temperature together with
 				// the current level and no transition time, so the light changes mode immediately
 				// at its last values.
-				if (type == LightTunableTuningMode.Color)
+				if (mode == LightTunableTuningMode.Color)
 				{
 					this.getDevice().setHSV(this.getDevice().H, this.getDevice().S, this.getDevice().I, 0L);
 				}
@@ -1379,22 +1285,18 @@ namespace SOLNOTEC.SDK.Device
 				{
 					this.getDevice().setTV(this.getDevice().T, this.getDevice().I, 0L);
 				}
-				((SOLNOTECProperty<LightTunableTuningMode>)this.getOwner().Properties[""/*Obfuscated string*/]).Value = type;
+				((SOLNOTECProperty<LightTunableTuningMode>)this.getOwner().Properties[""/*Obfuscated string*/]).Value = mode;
 			}
 			catch (Exception ex)
 			{
-				Action<string, Exception> action2 = this.onException;
-				if (action2 != null)
-				{
-					action2(""/*Obfuscated string*/ + this.getDevice().Name + ""/*Obfuscated string*/, ex);
-				}
+				this.onException?.Invoke(""/*Obfuscated string*/ + this.getDevice().Name + ""/*Obfuscated string*/, ex);
 			}
 		}
 		/// <summary>
 		/// Level commands are dropped while the availability property is false or the driver is
 		/// unlicensed.
 		/// </summary>
-		private void onSetIntensity(string b, IDictionary<string, DriverEntityValue> g)
+		private void onSetIntensity(string name, IDictionary<string, DriverEntityValue> values)
 		{
 			try
 			{
@@ -1406,56 +1308,52 @@ namespace SOLNOTEC.SDK.Device
 				{
 					return;
 				}
-				double value = SOLNOTECAction.getDouble(g, ""/*Obfuscated string*/);
-				long? transition = SOLNOTECAction.getLongNull(g, ""/*Obfuscated string*/);
+				double value = SOLNOTECAction.getDouble(values, ""/*Obfuscated string*/);
+				long? transition = SOLNOTECAction.getLongNull(values, ""/*Obfuscated string*/);
 				this.setIntensity(value, transition);
 			}
 			catch (Exception ex)
 			{
-				Action<string, Exception> action = this.onException;
-				if (action != null)
-				{
-					action(""/*Obfuscated string*/, ex);
-				}
+				this.onException?.Invoke(""/*Obfuscated string*/, ex);
 			}
 		}
 		/// <summary>
 		/// The parameter text selects step, ramp or stop; the same handler serves raise and lower,
 		/// differing only in direction.
 		/// </summary>
-		private void onIntensityRaise(string b, IDictionary<string, DriverEntityValue> g)
+		private void onIntensityRaise(string name, IDictionary<string, DriverEntityValue> values)
 		{
-			this.rampIntensity(g[""/*Obfuscated string*/].ToString(), true);
+			this.rampIntensity(values[""/*Obfuscated string*/].ToString(), true);
 		}
-		private void onIntensityLower(string b, IDictionary<string, DriverEntityValue> g)
+		private void onIntensityLower(string name, IDictionary<string, DriverEntityValue> values)
 		{
-			this.rampIntensity(g[""/*Obfuscated string*/].ToString(), false);
+			this.rampIntensity(values[""/*Obfuscated string*/].ToString(), false);
 		}
-		private void onPowerOn(string b, IDictionary<string, DriverEntityValue> g)
+		private void onPowerOn(string name, IDictionary<string, DriverEntityValue> values)
 		{
 			this.setPower(true);
 		}
-		private void onPowerOff(string b, IDictionary<string, DriverEntityValue> g)
+		private void onPowerOff(string name, IDictionary<string, DriverEntityValue> values)
 		{
 			this.setPower(false);
 		}
-		private void onSetTemperature(string b, IDictionary<string, DriverEntityValue> g)
+		private void onSetTemperature(string name, IDictionary<string, DriverEntityValue> values)
 		{
 			if (!this.getOwner().isLicensed)
 			{
 				return;
 			}
-			long value = SOLNOTECAction.getLong(g, ""/*Obfuscated string*/);
-			long? transition = SOLNOTECAction.getLongNull(g, ""/*Obfuscated string*/);
+			long value = SOLNOTECAction.getLong(values, ""/*Obfuscated string*/);
+			long? transition = SOLNOTECAction.getLongNull(values, ""/*Obfuscated string*/);
 			this.setTemperature(value, transition);
 		}
-		private void onTemperatureRaise(string b, IDictionary<string, DriverEntityValue> g)
+		private void onTemperatureRaise(string name, IDictionary<string, DriverEntityValue> values)
 		{
-			this.rampTemperature(g[""/*Obfuscated string*/].ToString(), true);
+			this.rampTemperature(values[""/*Obfuscated string*/].ToString(), true);
 		}
-		private void onTemperatureLower(string b, IDictionary<string, DriverEntityValue> g)
+		private void onTemperatureLower(string name, IDictionary<string, DriverEntityValue> values)
 		{
-			this.rampTemperature(g[""/*Obfuscated string*/].ToString(), false);
+			this.rampTemperature(values[""/*Obfuscated string*/].ToString(), false);
 		}
 	}
 }
