@@ -75,63 +75,63 @@ namespace SOLNOTEC.SDK.Device
         #region Common
         private SOLNOTEC.BaseClass.SOLNOTECWeatherDevice device;
         internal SOLNOTEC.BaseClass.SOLNOTECWeatherDevice weatherDevice() { return device; }
-        internal void setDevice(SOLNOTEC.BaseClass.SOLNOTECWeatherDevice b) { device = b; }
+        internal void setDevice(SOLNOTEC.BaseClass.SOLNOTECWeatherDevice value) { device = value; }
 
         private ICPLLCOwner owner;
         internal ICPLLCOwner deviceOwner() { return owner; }
-        internal void setOwner(ICPLLCOwner b) { owner = b; }
+        internal void setOwner(ICPLLCOwner value) { owner = value; }
 
         private CPLLCSDKDeviceSettings settings;
         internal CPLLCSDKDeviceSettings deviceSettings() { return settings; }
-        internal void setSettings(CPLLCSDKDeviceSettings b) { settings = b; }
+        internal void setSettings(CPLLCSDKDeviceSettings value) { settings = value; }
 
         private CPLLCSDKExtensionUIScreen screenUI;
         private CPLLCSDKExtensionUIScreen screen() { return screenUI; }
-        private void setScreen(CPLLCSDKExtensionUIScreen b) { screenUI = b; }
+        private void setScreen(CPLLCSDKExtensionUIScreen value) { screenUI = value; }
 
         private CPLLCSDKExtensionUIEnableDisable enableDisableExtension;
         private CPLLCSDKExtensionUIEnableDisable enableDisable() { return enableDisableExtension; }
-        private void setEnableDisable(CPLLCSDKExtensionUIEnableDisable b) { enableDisableExtension = b; }
+        private void setEnableDisable(CPLLCSDKExtensionUIEnableDisable value) { enableDisableExtension = value; }
 
         private CPLLCSDKExtensionUIPinCode pinCodeExtension;
         private CPLLCSDKExtensionUIPinCode pinCode() { return pinCodeExtension; }
-        private void setPinCode(CPLLCSDKExtensionUIPinCode b) { pinCodeExtension = b; }
+        private void setPinCode(CPLLCSDKExtensionUIPinCode value) { pinCodeExtension = value; }
 
         private CPLLCSDKExtensionUITextDisplay textDisplayExtension;
         private CPLLCSDKExtensionUITextDisplay textDisplay() { return textDisplayExtension; }
-        private void setTextDisplay(CPLLCSDKExtensionUITextDisplay b) { textDisplayExtension = b; }
+        private void setTextDisplay(CPLLCSDKExtensionUITextDisplay value) { textDisplayExtension = value; }
 
         private CPLLCSDKExtensionUITextList textListExtension;
         private CPLLCSDKExtensionUITextList textList() { return textListExtension; }
-        private void setTextList(CPLLCSDKExtensionUITextList b) { textListExtension = b; }
+        private void setTextList(CPLLCSDKExtensionUITextList value) { textListExtension = value; }
 
         private SOLNOTECChangeEvent rainChangeEvent;
         private SOLNOTECChangeEvent rainEvent() { return rainChangeEvent; }
-        private void setRainEvent(SOLNOTECChangeEvent b) { rainChangeEvent = b; }
+        private void setRainEvent(SOLNOTECChangeEvent value) { rainChangeEvent = value; }
 
         private SOLNOTECChangeEvent windChangeEvent;
         private SOLNOTECChangeEvent windEvent() { return windChangeEvent; }
-        private void setWindEvent(SOLNOTECChangeEvent b) { windChangeEvent = b; }
+        private void setWindEvent(SOLNOTECChangeEvent value) { windChangeEvent = value; }
 
         private SOLNOTECChangeEvent tempHighChangeEvent;
         private SOLNOTECChangeEvent tempHighEvent() { return tempHighChangeEvent; }
-        private void setTempHighEvent(SOLNOTECChangeEvent b) { tempHighChangeEvent = b; }
+        private void setTempHighEvent(SOLNOTECChangeEvent value) { tempHighChangeEvent = value; }
 
         private SOLNOTECChangeEvent tempLowChangeEvent;
         private SOLNOTECChangeEvent tempLowEvent() { return tempLowChangeEvent; }
-        private void setTempLowEvent(SOLNOTECChangeEvent b) { tempLowChangeEvent = b; }
+        private void setTempLowEvent(SOLNOTECChangeEvent value) { tempLowChangeEvent = value; }
 
         private SOLNOTECEvent lightningTriggerEvent;
         private SOLNOTECEvent lightningEvent() { return lightningTriggerEvent; }
-        private void setLightningEvent(SOLNOTECEvent b) { lightningTriggerEvent = b; }
+        private void setLightningEvent(SOLNOTECEvent value) { lightningTriggerEvent = value; }
 
         private SOLNOTECEvent alertIssuedTriggerEvent;
         private SOLNOTECEvent alertIssuedEvent() { return alertIssuedTriggerEvent; }
-        private void setAlertIssuedEvent(SOLNOTECEvent b) { alertIssuedTriggerEvent = b; }
+        private void setAlertIssuedEvent(SOLNOTECEvent value) { alertIssuedTriggerEvent = value; }
 
         private SOLNOTECChangeEvent alertActiveChangeEvent;
         private SOLNOTECChangeEvent alertActiveEvent() { return alertActiveChangeEvent; }
-        private void setAlertActiveEvent(SOLNOTECChangeEvent b) { alertActiveChangeEvent = b; }
+        private void setAlertActiveEvent(SOLNOTECChangeEvent value) { alertActiveChangeEvent = value; }
 
         public void Dispose()
         {
@@ -261,12 +261,12 @@ namespace SOLNOTEC.SDK.Device
             tempLow = weatherDevice().hasTemperature
                 ? parseNumber(deviceOwner().ConfigurationFields.getString(af.ge(-111118724)))
                 : (double?)null;
-            var pr = weatherDevice().isStationPressure
+            var enteredElevation = weatherDevice().isStationPressure
                 ? parseNumber(deviceOwner().ConfigurationFields.getString(af.ge(-111120068)))
                 : (double?)null;
             // The entered elevation is taken as metres in metric mode and as feet otherwise, where
             // 0.3048 converts it to metres; for example 1000 feet becomes 304.8 m.
-            stationElevation = pr.HasValue ? (useMetric() ? pr.Value : pr.Value * 0.3048) : (double?)null;
+            stationElevation = enteredElevation.HasValue ? (useMetric() ? enteredElevation.Value : enteredElevation.Value * 0.3048) : (double?)null;
             onConsole?.Invoke(string.Format(af.ge(-111120264),
                 af.ge(-111117669), weatherDevice().Name, deviceSettings().tempScale, lightningDistanceLimit, windLimit, tempHigh, tempLow));
 
@@ -339,11 +339,11 @@ namespace SOLNOTEC.SDK.Device
         /// <summary>
         /// Returns null for blank or unparsable text, which callers treat as "no limit set".
         /// </summary>
-        private static double? parseNumber(string b)
+        private static double? parseNumber(string text)
         {
-            if (string.IsNullOrWhiteSpace(b)) return null;
+            if (string.IsNullOrWhiteSpace(text)) return null;
             double value;
-            if (!double.TryParse(b.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out value)) return null;
+            if (!double.TryParse(text.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out value)) return null;
             return value;
         }
 
@@ -539,9 +539,9 @@ namespace SOLNOTEC.SDK.Device
                 + CPLLCSDKUIX.uiPageEnd() + CPLLCSDKUIX.uiFooter(string.Empty);
         }
 
-        private void updateStatus(bool b)
+        private void updateStatus(bool enabled)
         {
-            var status = b ? dcv() : af.ge(-111094459);
+            var status = enabled ? enabledStatus() : af.ge(-111094459);
             onConsole?.Invoke(af.ge(-111116770) + weatherDevice().Name + af.ge(-111095351) + status);
 
             using (deviceOwner().Base.PropertyChangeTracker.StartBatchedUpdate())
@@ -555,55 +555,55 @@ namespace SOLNOTEC.SDK.Device
 
         private bool useMetric() { return deviceSettings().isCelsius(weatherDevice().isCelsius); }
 
-        private string formatTemperature(double b)
+        private string formatTemperature(double temperature)
         {
             var metric = useMetric();
             // Converts only when the display scale differs from the device's native scale, for
             // example 212 °F shows as 100 °C.
-            if (metric != weatherDevice().isCelsius) b = metric ? ((b - 32) * 5d / 9d) : ((b * 9d / 5d) + 32);
+            if (metric != weatherDevice().isCelsius) temperature = metric ? ((temperature - 32) * 5d / 9d) : ((temperature * 9d / 5d) + 32);
             return string.Format(af.ge(-111129624),
-                b, metric ? af.ge(-111129856) : af.ge(-111129832));
+                temperature, metric ? af.ge(-111129856) : af.ge(-111129832));
         }
 
-        private double convertTemperature(double b)
+        private double convertTemperature(double temperature)
         {
-            if (useMetric() == weatherDevice().isCelsius) return b;
-            return useMetric() ? ((b - 32) * 5d / 9d) : ((b * 9d / 5d) + 32);
+            if (useMetric() == weatherDevice().isCelsius) return temperature;
+            return useMetric() ? ((temperature - 32) * 5d / 9d) : ((temperature * 9d / 5d) + 32);
         }
 
         /// <summary>
         /// Device speed is taken as m/s: 3.6 gives km/h and 2.23694 gives mph, so 10 m/s is 36 km/h
         /// or about 22.4 mph.
         /// </summary>
-        private double convertSpeed(double b) { return b * (useMetric() ? 3.6 : 2.23694); }
+        private double convertSpeed(double speed) { return speed * (useMetric() ? 3.6 : 2.23694); }
 
-        private string formatSpeed(double b)
+        private string formatSpeed(double speed)
         {
             return string.Format(af.ge(-111129848),
-                convertSpeed(b), useMetric() ? af.ge(-111129818) : af.ge(-111129800));
+                convertSpeed(speed), useMetric() ? af.ge(-111129818) : af.ge(-111129800));
         }
 
         /// <summary>
         /// Rain is taken as millimetres; inches are mm / 25.4, so 25.4 mm becomes 1.00 in.
         /// </summary>
-        private double convertRain(double b) { return useMetric() ? Math.Round(b, 1) : Math.Round(b / 25.4, 2); }
+        private double convertRain(double rain) { return useMetric() ? Math.Round(rain, 1) : Math.Round(rain / 25.4, 2); }
 
-        private string formatRain(double b)
+        private string formatRain(double rain)
         {
             return useMetric()
-                ? string.Format(af.ge(-111129789), b)
-                : string.Format(af.ge(-111129811), b / 25.4);
+                ? string.Format(af.ge(-111129789), rain)
+                : string.Format(af.ge(-111129811), rain / 25.4);
         }
 
         /// <summary>
         /// Distance is taken as km; 0.621371 gives miles, so 10 km is about 6.2 miles.
         /// </summary>
-        private double convertDistance(long b) { return b * (useMetric() ? 1 : 0.621371); }
+        private double convertDistance(long distance) { return distance * (useMetric() ? 1 : 0.621371); }
 
-        private string formatDistance(long b)
+        private string formatDistance(long distance)
         {
             return string.Format(af.ge(-111129848),
-                convertDistance(b), useMetric() ? af.ge(-111129735) : af.ge(-111129744));
+                convertDistance(distance), useMetric() ? af.ge(-111129735) : af.ge(-111129744));
         }
 
         private string formatPressure()
@@ -645,10 +645,10 @@ namespace SOLNOTEC.SDK.Device
             return pressure * Math.Pow(1 - 0.0065 * elevation / (celsius + 0.0065 * elevation + 273.15), -5.257);
         }
 
-        private static string compassDirection(long b)
+        private static string compassDirection(long bearing)
         {
             // The double modulo maps negative bearings into 0..359, so -10 becomes 350.
-            var degrees = (b % 360 + 360) % 360;
+            var degrees = (bearing % 360 + 360) % 360;
             // Each of the 16 points covers 22.5 degrees; the final % 16 folds 349 and above
             // (rounding to 16) back to the first point.
             return compassPoints[(int)Math.Round(degrees / 22.5) % 16];
@@ -860,15 +860,15 @@ namespace SOLNOTEC.SDK.Device
             foreach (var t in alertEventEvents) t.Value.Update(eventNames.Contains(t.Key));
         }
 
-        private static string normalizeAlertEvent(string b)
+        private static string normalizeAlertEvent(string alertEvent)
         {
-            var eventName = (b ?? string.Empty).Trim();
+            var eventName = (alertEvent ?? string.Empty).Trim();
             return alertEventAliases.TryGetValue(eventName, out var alias) ? alias : eventName;
         }
 
-        private static int severityRank(string b)
+        private static int severityRank(string severityText)
         {
-            var severity = (b ?? string.Empty).Trim().ToLowerInvariant();
+            var severity = (severityText ?? string.Empty).Trim().ToLowerInvariant();
             if (severity == af.ge(-111130699) || severity == af.ge(-111130713)) return 2;
             if (severity == af.ge(-111130672)) return 1;
             return 0;
@@ -910,10 +910,10 @@ namespace SOLNOTEC.SDK.Device
             catch (Exception exc) { onException?.Invoke(af.ge(-111116770) + weatherDevice().Name + af.ge(-111095440), exc); }
         }
 
-        private void onEnableDisableChanged(bool b)
+        private void onEnableDisableChanged(bool enabled)
         {
-            onConsole?.Invoke(string.Format(af.ge(-111093842), af.ge(-111117669), weatherDevice().Name, b));
-            enableDisableUI(b);
+            onConsole?.Invoke(string.Format(af.ge(-111093842), af.ge(-111117669), weatherDevice().Name, enabled));
+            enableDisableUI(enabled);
         }
 
         private void pinLocked()
@@ -937,7 +937,7 @@ namespace SOLNOTEC.SDK.Device
         private double rainRateValue() => convertRain(weatherDevice().rainRate);
         private bool rainTodaySupported() => weatherDevice().hasRain;
         private double rainTodayValue() => convertRain(weatherDevice().rainToday);
-        private bool meetsSeverity(SOLNOTECWeatherAlert b) => severityRank(b.severity) >= minimumSeverity;
+        private bool meetsSeverity(SOLNOTECWeatherAlert alert) => severityRank(alert.severity) >= minimumSeverity;
 
         private sealed class ThresholdEvent
         {

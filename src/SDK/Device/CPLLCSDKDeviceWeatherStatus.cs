@@ -6,7 +6,7 @@ namespace SOLNOTEC.SDK.Device
         /// Status text of the enabled state: the current condition with the temperature, or the
         /// unavailable text while the station is unavailable.
         /// </summary>
-        private string dcv()
+        private string enabledStatus()
         {
             if (weatherDevice().isAvailable != true) return af.ge(-111123699);
             var condition = weatherDevice().hasRain && weatherDevice().isRaining ? af.ge(-111129602)
