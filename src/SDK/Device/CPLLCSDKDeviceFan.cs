@@ -879,7 +879,7 @@ namespace SOLNOTEC.SDK.Device
 			onConsole?.Invoke($"CPLLCSDKDeviceFan.maximumSpeed({_FanDevice.Name})");
 			return CPLLCSDKDeviceFanModel.speedCount(_FanDevice);
 		}
-		private int currentSpeed()
+		private int speedsOffered()
 		{
 			return CPLLCSDKDeviceFanModel.speedsOffered(_FanDevice);
 		}
@@ -887,7 +887,7 @@ namespace SOLNOTEC.SDK.Device
 		{
 			// The model converts the device speed to a zero-based index and 1 is added, because
 			// the slider range set in establishProperties starts at 1.
-			return CPLLCSDKDeviceFanModel.fromDevice(_FanDevice, this.currentSpeed()) + 1;
+			return CPLLCSDKDeviceFanModel.fromDevice(_FanDevice, this.speedsOffered()) + 1;
 		}
 		#endregion
 
@@ -927,7 +927,7 @@ namespace SOLNOTEC.SDK.Device
 				}
 				// The slider runs from 1 to the number of speeds offered in steps of 1. This range
 				// must match the +1 offset in stepSpeed and the -1 in deviceFanSpeed.
-				_SpeedUI?.setRange(1, this.currentSpeed(), 1);
+				_SpeedUI?.setRange(1, this.speedsOffered(), 1);
 				_SpeedUI?.establishProperties();
 
 				_BreezeSpeedUI?.setRange((long)_FanDevice.breezeSpeed.min, (long)_FanDevice.breezeSpeed.max, (long)_FanDevice.breezeSpeed.step);
@@ -1324,8 +1324,8 @@ namespace SOLNOTEC.SDK.Device
 					? step 
 					: CPLLCSDKDeviceFanModel.toDevice(
 						_FanDevice, 
-						(int)Math.Min(step, this.currentSpeed()) - 1, 
-						this.currentSpeed()));
+						(int)Math.Min(step, this.speedsOffered()) - 1, 
+						this.speedsOffered()));
 		}
 
 		private void deviceFanDirection(bool state)

@@ -49,18 +49,18 @@ namespace SOLNOTEC.SDK.Device
         public const string offMode = "Off";
 
         // The state rings a device offers, in mode-name order.
-        private static List<string> presetsOf(SOLNOTECFanDevice b) {
+        private static List<string> presetsOf(SOLNOTECFanDevice device) {
             // A device without presets still gets the single None preset.
-            var l = b.hasPresets ? new List<string>(b.presets) : new List<string>();
+            var l = device.hasPresets ? new List<string>(device.presets) : new List<string>();
             // None is added at the front unless a preset already matches it ignoring case, so the
             // list is never empty and currentMode can always fall back to it.
             if (!l.Any((n) => string.Equals(n, cModeNone, StringComparison.OrdinalIgnoreCase))) l.Insert(0, cModeNone);
             return l;
         }
-        private static List<string> opticsOf(SOLNOTECFanDevice b) {
+        private static List<string> opticsOf(SOLNOTECFanDevice device) {
             var l = new List<string>();
-            if (b.hasBreeze) l.Add(cModeBreeze);
-            if (b.hasOscillate) l.Add(cModeOscillate);
+            if (device.hasBreeze) l.Add(cModeBreeze);
+            if (device.hasOscillate) l.Add(cModeOscillate);
             return l;
         }
         // Composes one preset with a bitmask of optional-state bits.
@@ -367,10 +367,10 @@ namespace SOLNOTEC.SDK.Device
             _lastMode = mode;
             if (seed) return;
 
-            var Index = modes(_device).IndexOf(mode);
+            var index = modes(_device).IndexOf(mode);
             // The event index comes from the current modes list, so it matches the events made in
             // establishMode as long as the device's capabilities stay the same.
-            if (Index >= 0 && getOwner().Events.ContainsKey(modeEventName(Index))) getOwner().Events[modeEventName(Index)].Trigger();
+            if (index >= 0 && getOwner().Events.ContainsKey(modeEventName(index))) getOwner().Events[modeEventName(index)].Trigger();
         }
 
         // Starts polling.

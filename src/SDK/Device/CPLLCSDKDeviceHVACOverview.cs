@@ -1,7 +1,6 @@
 using SOLNOTEC.BaseClass;
 using SOLNOTEC.SDK.Extension;
 using Crestron.DeviceDrivers.SDK.EntityModel;
-using Global = Crestron.DeviceDrivers.SDK.EntityModel.DelegateDataDrivenConfigurationController;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -321,7 +320,7 @@ namespace SOLNOTEC.SDK.Device
             ((SOLNOTECProperty<bool>)_owner.Properties["Licensed"]).Value = state;
         }
 
-        public void establishAttributes(Global.ApplyConfigurationItemValuesFunc func)
+        public void establishAttributes(DelegateDataDrivenConfigurationController.ApplyConfigurationItemValuesFunc func)
         {
             try
             {
@@ -476,13 +475,13 @@ namespace SOLNOTEC.SDK.Device
             for (int i = 0; i < items.Count; i++)
                 content.Append(_buttons[i].createUI(items.Count > 1 ? 15 : 12));
 
-            StringBuilder content2 = new StringBuilder();
+            StringBuilder devicePages = new StringBuilder();
 
             for (int i = 0; i < items.Count; i++)
             {
                 // Each device page runs an onplay that opens that device's "Device:n" subpage with
                 // the "Overview" subpage.
-                content2.Append(
+                devicePages.Append(
                     CPLLCSDKUIX.uiPageBegin(generateButtonNavigation(i), "onplay:{system:{subpageView:{pageId:\"" + generateSubPage(i) + "\",subPageId:\"Overview\"}}}") +
                         CPLLCSDKUIX.uiControlGroupBegin(12) +
                             items[i].extension.createUI(15) +
@@ -496,7 +495,7 @@ namespace SOLNOTEC.SDK.Device
                         _uiPinCode.createUI(15) +
                         (items.Count > 1 ? CPLLCSDKUIX.uiControlGroupBegin("Devices", 12) + content.ToString() + CPLLCSDKUIX.uiControlGroupEnd(12) : content.ToString()) +
                     CPLLCSDKUIX.uiPageEnd() +
-                    content2.ToString() +
+                    devicePages.ToString() +
                 CPLLCSDKUIX.uiFooter(string.Empty);
         }
 

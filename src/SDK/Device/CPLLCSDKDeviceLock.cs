@@ -136,27 +136,26 @@ namespace SOLNOTEC.SDK.Device
 			// always raises one, even if the state did not change.
 			if (!updated)
 			{
-				bool? nullable = this.lastUpdateLockingValue;
-				bool flag = status;
-				if (nullable.GetValueOrDefault() == flag & nullable.HasValue)
+				bool? lastValue = this.lastUpdateLockingValue;
+				if (lastValue.GetValueOrDefault() == status & lastValue.HasValue)
 				{
 					return;
 				}
 			}
 			this.lastUpdateLockingValue = new bool?(status);
-			LockEventType locked;
+			LockEventType eventType;
 			if (status)
 			{
 				// The flag set by startTransaction decides whether the event is reported as
 				// remote. Example: after ACTION_LOCK, the next locked Update reports
 				// LockedRemotely. A manual turn reported later comes out as Locked.
-				locked = (updated ? LockEventType.LockedRemotely : LockEventType.Locked);
+				eventType = (updated ? LockEventType.LockedRemotely : LockEventType.Locked);
 			}
 			else
 			{
-				locked = (updated ? LockEventType.UnlockedRemotely : LockEventType.Unlocked);
+				eventType = (updated ? LockEventType.UnlockedRemotely : LockEventType.Unlocked);
 			}
-			((SOLNOTECProperty<LockEvent>)this.owner.Properties["PROPERTY_LOCK_EVENT"]).Value = new LockEvent(locked, null);
+			((SOLNOTECProperty<LockEvent>)this.owner.Properties["PROPERTY_LOCK_EVENT"]).Value = new LockEvent(eventType, null);
 		}
 
 		/// <summary>
@@ -184,7 +183,7 @@ namespace SOLNOTEC.SDK.Device
 		/// </summary>
 		private static long clamp(long value, SOLNOTECRange range)
 		{
-			return (long)Math.Max((double)range.min, Math.Min((double)range.max, (double)value));
+			return (long)Math.Max(range.min, Math.Min(range.max, (double)value));
 		}
 
 		/// <summary>
@@ -858,11 +857,11 @@ namespace SOLNOTEC.SDK.Device
 			{
 				return null;
 			}
-			bool flag = schedule.access == SOLNOTECLockAccess.weekly || schedule.access == SOLNOTECLockAccess.weeklyWithDuration;
-			bool flag2 = schedule.access == SOLNOTECLockAccess.weeklyWithDuration || schedule.access == SOLNOTECLockAccess.temporary;
+			bool isWeekly = schedule.access == SOLNOTECLockAccess.weekly || schedule.access == SOLNOTECLockAccess.weeklyWithDuration;
+			bool hasInterval = schedule.access == SOLNOTECLockAccess.weeklyWithDuration || schedule.access == SOLNOTECLockAccess.temporary;
 			List<Definitions.DayOfWeek> activeDays = (from x in schedule.days
 			select (Definitions.DayOfWeek)Enum.Parse(typeof(Definitions.DayOfWeek), x.ToString(), true)).ToList<Definitions.DayOfWeek>();
-			return new EntryUserManagementSchedule(CPLLCSDKDeviceLock.toAccessType(schedule.access), flag ? new EntryUserManagementWeeklyAccessTime(activeDays, schedule.startMinutes, schedule.stopMinutes) : null, flag2 ? new EntryUserManagementTimeInterval(schedule.start, schedule.stop) : null);
+			return new EntryUserManagementSchedule(CPLLCSDKDeviceLock.toAccessType(schedule.access), isWeekly ? new EntryUserManagementWeeklyAccessTime(activeDays, schedule.startMinutes, schedule.stopMinutes) : null, hasInterval ? new EntryUserManagementTimeInterval(schedule.start, schedule.stop) : null);
 		}
 
 		/// <summary>
@@ -881,8 +880,8 @@ namespace SOLNOTEC.SDK.Device
 			};
 			if (schedule.WeeklyAccessSchedule != null)
 			{
-				ICollection<Definitions.DayOfWeek> collection = schedule.WeeklyAccessSchedule.ActiveDays ?? new List<Definitions.DayOfWeek>();
-				result.days = (from x in collection
+				ICollection<Definitions.DayOfWeek> activeDays = schedule.WeeklyAccessSchedule.ActiveDays ?? new List<Definitions.DayOfWeek>();
+				result.days = (from x in activeDays
 				select (System.DayOfWeek)Enum.Parse(typeof(System.DayOfWeek), x.ToString(), true)).ToList<System.DayOfWeek>();
 				result.startMinutes = schedule.WeeklyAccessSchedule.StartTimeInMinutes;
 				result.stopMinutes = schedule.WeeklyAccessSchedule.StopTimeInMinutes;
@@ -1188,8 +1187,8 @@ namespace SOLNOTEC.SDK.Device
 				enabled = (SOLNOTECAction.getType<bool?>(parameters, "BOOLEAN_ENABLE") ?? true),
 				schedule = CPLLCSDKDeviceLock.toLockSchedule(SOLNOTECAction.getType<EntryUserManagementSchedule>(parameters, "STRUCT_SCHEDULE"))
 			};
-			EntryUserManagementErrorCode entryUserManagementErrorCode = this.addUser(user, SOLNOTECAction.getType<string>(parameters, "STRING_PIN"));
-			return new EntryUserManagementAddUserResult((entryUserManagementErrorCode == EntryUserManagementErrorCode.Default) ? user.id : null, entryUserManagementErrorCode);
+			EntryUserManagementErrorCode errorCode = this.addUser(user, SOLNOTECAction.getType<string>(parameters, "STRING_PIN"));
+			return new EntryUserManagementAddUserResult((errorCode == EntryUserManagementErrorCode.Default) ? user.id : null, errorCode);
 		}
 
 		private object tDeleteUser(string id, IDictionary<string, DriverEntityValue> parameters)

@@ -371,38 +371,38 @@ namespace SOLNOTEC.SDK.Device
         private void LinkPowerMeterAttributes(SOLNOTECSensorDevice sensor)
         {
             var sdk = this;
-            var item = sensor.powerMeter;
+            var powerMeter = sensor.powerMeter;
 
             // Console
-            onConsole?.Invoke($"{ District.A.nh28 }{nameof(SDK)}-{nameof(sdk.LinkPowerMeterAttributes)}For { District.A.nh30 }{device().Name}{District.A.nh260}{item.hasVoltage}, {item.hasAmperage}, {item.hasPower}, {item.hasEnergy}, {item.hasFrequency}, {item.canResetEnergy}");
+            onConsole?.Invoke($"{ District.A.nh28 }{nameof(SDK)}-{nameof(sdk.LinkPowerMeterAttributes)}For { District.A.nh30 }{device().Name}{District.A.nh260}{powerMeter.hasVoltage}, {powerMeter.hasAmperage}, {powerMeter.hasPower}, {powerMeter.hasEnergy}, {powerMeter.hasFrequency}, {powerMeter.canResetEnergy}");
 
             // Voltage
-            if (item.hasVoltage)
+            if (powerMeter.hasVoltage)
             {
                 owner().Properties[District.A.nh262] = new SOLNOTECProperty<double>(owner(), District.A.nh262, null, null, District.A.nh294);
             }
             // Amperage
-            if (item.hasAmperage)
+            if (powerMeter.hasAmperage)
             {
                 owner().Properties[District.A.nh296] = new SOLNOTECProperty<double>(owner(), District.A.nh296, null, null, District.A.nh308);
             }
             // Power
-            if (item.hasPower)
+            if (powerMeter.hasPower)
             {
                 owner().Properties[District.A.nh310] = new SOLNOTECProperty<double>(owner(), District.A.nh310, null, null, District.A.nh318);
             }
             // Energy
-            if (item.hasEnergy)
+            if (powerMeter.hasEnergy)
             {
                 owner().Properties[District.A.nh320] = new SOLNOTECProperty<double>(owner(), District.A.nh320, null, null, District.A.nh329);
             }
             // Frequency
-            if (item.hasFrequency)
+            if (powerMeter.hasFrequency)
             {
                 owner().Properties[District.A.nh331] = new SOLNOTECProperty<double>(owner(), District.A.nh331, null, null, District.A.nh336);
             }
             // Actions
-            if (item.isPresent && item.canResetEnergy)
+            if (powerMeter.isPresent && powerMeter.canResetEnergy)
             {
                 SOLNOTECAction.UI(owner(), District.A.nh85).onExecuted += (sender, bundle) =>
                 {
@@ -410,7 +410,7 @@ namespace SOLNOTEC.SDK.Device
                     onConsole?.Invoke($"{ District.A.nh28 }{nameof(SDK)}-{nameof(sdk.LinkPowerMeterAttributes)}For { District.A.nh30 }{device().Name}{District.A.nh338}");
                     if (!licenseCheck()) return;
                     sensor.setResetEnergy();
-                    item.onResetEnergy?.Invoke();
+                    powerMeter.onResetEnergy?.Invoke();
                     Update();
                 };
             }
@@ -440,7 +440,7 @@ namespace SOLNOTEC.SDK.Device
             // Temp
             if (item.hasTemperature)
             {
-                (owner().Properties[District.A.nh112] as SOLNOTECProperty<TemperatureScaleUnits>).Value = (TemperatureScaleUnits)((item.isCelsius) ? 0 : 1);
+                (owner().Properties[District.A.nh112] as SOLNOTECProperty<TemperatureScaleUnits>).Value = item.isCelsius ? TemperatureScaleUnits.Celsius : TemperatureScaleUnits.Fahrenheit;
                 (owner().Properties[District.A.nh115] as SOLNOTECProperty<double>).Value = item.temperature;
             }
             // Humidity

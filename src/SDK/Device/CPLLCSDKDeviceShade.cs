@@ -549,8 +549,8 @@ namespace SOLNOTEC.SDK.Device
         {
             // Opening and closing can take different times. Example: 10000 ms full travel, 0.3 to
             // 0.8 gives 5000 ms.
-            long diff = position > current ? device.transitionOpen : device.transitionClose;
-            long duration = device.hasTransition ? (long)Math.Round(diff * Math.Abs(position - current)) : 0;
+            long fullTravel = position > current ? device.transitionOpen : device.transitionClose;
+            long duration = device.hasTransition ? (long)Math.Round(fullTravel * Math.Abs(position - current)) : 0;
 
             onConsole?.Invoke($"{this.GetType().Name}: EXECUTE {device.Name} MOVE [{current} => {position}] {duration}ms");
 
